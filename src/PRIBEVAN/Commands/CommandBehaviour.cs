@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace PRIBEVAN.Commands
+{
+    /// <summary>
+    /// Base for components that can act as commands themselves.
+    /// </summary>
+    public abstract class CommandBehaviour : ManagedBehaviour, ICommand
+    {
+        public abstract void Run();
+        public abstract string Name { get; set; }
+    }
+}

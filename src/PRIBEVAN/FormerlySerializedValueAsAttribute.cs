@@ -1,0 +1,6 @@
+namespace PRIBEVAN
+{
+    public abstract partial class FormerlySerializedValueAsAttribute : BaseAttribute
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PRIBEVAN
+{
+	public interface IInteractable
+	{
+		bool IsInteractable();
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine.EventSystems;
+
+namespace PRIBEVAN
+{
+    /// <summary>
+    /// The struct constraint keeps packet data as value types.
+    /// </summary>
+    public interface IMessagePacketReceiver<TPacketData> : IMessagePacketReceiver
+        where TPacketData : struct, IMessagePacketData
+    {
+        /// <summary>
+        /// This is called with the typed packet data.
+        /// </summary>
+        void OnMessagePacket(TPacketData data);
+    }
+}

@@ -1,0 +1,10 @@
+namespace PRIBEVAN
+{
+	public interface IPlayable
+	{
+		/// <summary>
+		/// This starts playback.
+		/// </summary>
+		void Run();
+	}
+}

@@ -1,0 +1,10 @@
+namespace PRIBEVAN
+{
+	public interface IUnique
+	{
+		/// <summary>
+		/// This matches the signature of Unity's Object.GetInstanceID.
+		/// </summary>
+		int GetInstanceID();
+	}
+}

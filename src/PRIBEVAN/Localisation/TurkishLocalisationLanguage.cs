@@ -1,0 +1,10 @@
+namespace PRIBEVAN.Localisation
+{
+    /// <summary>
+    /// Uses every base behaviour: font lookup table, bold restore, bundle or Resources load.
+    /// </summary>
+    public class TurkishLocalisationLanguage : LocalisationLanguage
+    {
+
+    }
+}
