@@ -1,6 +1,5 @@
 using PRIBEVAN;
 using UnityEngine;
-using UnityEngine.Rendering;
 
 public class AlignToCanvas : MonoBehaviour
 {

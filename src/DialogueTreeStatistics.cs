@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIBEVAN;
-using PRIBEVAN.IO;
 using Newtonsoft.Json;
 
 public class DialogueTreeStatistics

@@ -25,6 +25,8 @@ namespace Model
         /// <param name="mode">specify how the settings subset will be regenerated</param>
         /// <param name="subsetCategory">optional, featurePath will be used to sort menu items</param>
         /// <param name="requires">Allows us to determine that this subset requires another storage object to be loaded first</param>
+        public DataModelAttribute() : this( 0, DataModelMode.DontSave ) { }
+        public DataModelAttribute( DataModelMode mode ) : this( 0, mode ) { }
         public DataModelAttribute( int dataModelVersion, DataModelMode mode, string subsetCategory = null, params Type[] requires )
         {
             DataModelVersion = dataModelVersion;

@@ -121,13 +121,13 @@ namespace PRIBEVAN
                 if (UnityEngine.Application.isPlaying)
                 {
                     /// if it doesnt need saved in play mode, just ignore it
-                    if (definition.DataModelMode == RuleDataModelMode.AsEnum)
+                    if (definition.DataModelMode == Model.DataModelMode.DontSave)
                     {
                         return true;
                     }
 
                     /// if it cant be saved in play mode.
-                    if (definition.Location == RuleLocation.Resources)
+                    if (definition.Location == Storage.StorageLocationType.Resource)
                     {
                         Log.Error("Rules", $"Will not save rules to the resources file at runtime.");
                         return false;
@@ -495,13 +495,13 @@ namespace PRIBEVAN
             var properties = AbstractGameProperties<TPropertyManager>.Instance.LoadDictionary<GameProperty>();
             if (properties.ContainsKey(other.Name))
             {
-                properties[other.Name].Add(other.Name, force);
+                properties[other.Name].Add(other.Value, force);
             }
             else
             {
                 // The incoming property must be set before it is stored. IsSet is asked to log
                 // when it is not.
-                if (other.IsSet(errorIfNot: true) == false)
+                if (other.IsSet(willError: true) == false)
                 {
                     return;
                 }
@@ -566,7 +566,7 @@ namespace PRIBEVAN
                 /// try to create the property on the fly
                 var p = new GameProperty(name, value);
                 /// it wasnt parsed well or is null / not parsed
-                if (p.IsSet(errorIfNot: true) == false)
+                if (p.IsSet(willError: true) == false)
                 {
                     return;
                 }
@@ -600,7 +600,7 @@ namespace PRIBEVAN
                 /// try to create the property on the fly
                 var p = new GameProperty(name, value);
                 /// it wasnt parsed well or is null / not parsed
-                if (p.IsSet(errorIfNot: true) == false)
+                if (p.IsSet(willError: true) == false)
                 {
                     return;
                 }
@@ -629,7 +629,7 @@ namespace PRIBEVAN
             }
             else
             {
-                if (other.IsSet(errorIfNot: true) == false)
+                if (other.IsSet(willError: true) == false)
                 {
                     Log.Error("Property", "Other property is not set: " + other.ToString());
                     return;

@@ -80,7 +80,7 @@ namespace PRIBEVAN
             {
                 base.Run();
             }
-            else if(_executionMode == Execute.InSeries)
+            else if(_executionMode == Execute.InSequence)
             {
                 // In series only the first command is invoked; later ones are started from goal
                 // completion.
@@ -110,7 +110,7 @@ namespace PRIBEVAN
             {
                 base.Run(target);
             }
-            else if(_executionMode == Execute.InSeries)
+            else if(_executionMode == Execute.InSequence)
             {
                 if(CanRun())
                 {
@@ -169,7 +169,7 @@ namespace PRIBEVAN
             {
                 CompleteGoal(goalName);
             }
-            else if(_executionMode == Execute.InSeries)
+            else if(_executionMode == Execute.InSequence)
             {
                 CompleteNextGoal(goalName);
             }

@@ -53,7 +53,7 @@ namespace PRIBEVAN
         {
             // None has no bits, so the flag test below would always pass; it is rejected
             // explicitly instead.
-            if (mode == HandlerRunMode.None)
+            if (mode == HandlerRunMode.Unset)
             {
                 Log.Warn("Commands", 
                          $"Runnable handler can't run while '{mode.ToString()}'", null);
@@ -78,7 +78,7 @@ namespace PRIBEVAN
             }
             // An unset mode falls back to ByCode so a freshly added handler can still be run from
             // script.
-            if (_runMode == HandlerRunMode.None)
+            if (_runMode == HandlerRunMode.Unset)
             {
                 _runMode = HandlerRunMode.ByCode;
             }

@@ -5,16 +5,6 @@ namespace PRIBEVAN
 	using Object = UnityEngine.Object;
 
 	/// <summary>
-	/// Different states this panel can be.
-	/// </summary>
-	public enum UIState
-	{
-		Inactive,
-		Enabling,
-		Disabling
-	}
-
-	/// <summary>
 	/// An abstract UI behaviour which determines whether a panel should enable or disable.
 	/// </summary>
 	public abstract class AbstractUIBehaviour : IUIBehaviour

@@ -3,7 +3,7 @@ namespace PRIBEVAN
     using System;
     using System.Collections.Generic;
     using UnityEngine;
-    using Dialogue;
+    using static Dialogue;
     using Object = UnityEngine.Object;
     using TMPro;
     using UnityEngine.Serialization;

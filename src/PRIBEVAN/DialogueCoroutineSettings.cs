@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Dialogue;
+using static PRIBEVAN.Dialogue;
 using UnityEngine;
 
 namespace PRIBEVAN

@@ -1,16 +1,9 @@
 using System;
-using Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace PRIBEVAN
 {
-    public interface IEventFired : IEventSystemHandler
-    {
-        void EventFired( string eventName );
-    }
-    
-    
     /// <summary>
     /// Runs its commands only when the fired event name equals _eventName; the listeners receive
     /// the name after Run.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PRIBEVAN.Fading;
 using UnityEngine;
 
 namespace PRIBEVAN

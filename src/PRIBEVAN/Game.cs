@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using PRIBEVAN.Storage;
 using PRIBEVAN.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -194,7 +195,7 @@ namespace PRIBEVAN
             _lastTimeScale = Time.timeScale;
             Time.timeScale = 0f;
             _currentTimeScale = Time.timeScale;
-            var audioManager = PRIBEVAN.Audio.AudioManager.Instance;
+            var audioManager = Audio.AudioManager.Instance;
             if (audioManager != null)
             {
                 audioManager.OnPaused();
@@ -238,7 +239,7 @@ namespace PRIBEVAN
             _isPaused = false;
             Time.timeScale = _lastTimeScale;
             _currentTimeScale = Time.timeScale;
-            var audioManager = PRIBEVAN.Audio.AudioManager.Instance;
+            var audioManager = Audio.AudioManager.Instance;
             if (audioManager != null)
             {
                 audioManager.OnResumed();

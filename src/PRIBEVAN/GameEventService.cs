@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using PRIBEVAN.Events;
 using Partner;
-using Partner.Logging;
-using Lantaro.MyChild.Model;
 using UnityEngine;
 
 namespace PRIBEVAN
@@ -55,10 +53,10 @@ namespace PRIBEVAN
 
         protected override void OnGameLoaded()
         {
-            // GameEvent triggers are registered with ignoreDialogue false, and MyChildEvent
-            // triggers with ignoreDialogue true.
-            _controller.AddSetting(new EventTypeTrigger<GameEvent>(ignoreDialogue: false));
-            _controller.AddSetting(new EventTypeTrigger<MyChildEvent>(ignoreDialogue: true));
+            // GameEvent triggers take plain GameEvents only, and MyChildEvent triggers take its
+            // subtypes too.
+            _controller.AddSetting(new EventTypeTrigger<GameEvent>(includeSubtypes: false));
+            _controller.AddSetting(new EventTypeTrigger<MyChildEvent>(includeSubtypes: true));
             _controller.AddSetting(new DialogueEventTypeTrigger());
             base.OnGameLoaded();
         }

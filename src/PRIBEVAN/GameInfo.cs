@@ -1,9 +1,4 @@
-using PRIBEVAN.Checkpoints;
-using PRIBEVAN.Dialogues;
-using PRIBEVAN.Options;
 using PRIBEVAN.Storage;
-using PRIBEVAN.Variables;
-using PRIBEVAN.WelcomeMat;
 using UnityEngine;
 
 namespace PRIBEVAN

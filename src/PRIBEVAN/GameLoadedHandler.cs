@@ -1,5 +1,4 @@
 using System;
-using Events;
 using UnityEngine;
 using UnityEngine.Events;
 

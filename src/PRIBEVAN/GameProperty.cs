@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using PRIBEVAN.Storage;
-using PRIBEVAN.Attributes;
 using Model;
 using Newtonsoft.Json;
 using UnityEngine;

@@ -102,13 +102,13 @@ namespace PRIBEVAN
                 if (UnityEngine.Application.isPlaying)
                 {
                     /// if it doesnt need saved in play mode, just ignore it
-                    if (ruleDatasetDefinition.DataModelMode == RuleDataModelMode.AsEnum)
+                    if (ruleDatasetDefinition.DataModelMode == Model.DataModelMode.DontSave)
                     {
                         return true;
                     }
 
                     /// if it cant be saved in play mode.
-                    if (ruleDatasetDefinition.Location == RuleLocation.Resources)
+                    if (ruleDatasetDefinition.Location == StorageLocationType.Resource)
                     {
                         Log.Error("Rules", $"Trying to save '" + type.Name + "' to resources. Cannot not save rules to the resources file at runtime.");
                         return false;

@@ -4,16 +4,6 @@ using UnityEngine.EventSystems;
 
 namespace PRIBEVAN
 {
-    public interface IGoalCompleted : IEventSystemHandler
-    {
-        void GoalCompleted( String goalName);
-    }
-
-    public interface IGoalCompletedWithTarget : IEventSystemHandler
-    {
-        void GoalCompletedWithTarget( String goalName, GameObject target);
-    }
-
     /// <summary>
     /// Runs its commands when the named goal completes; the target variant passes the target on to
     /// Run.

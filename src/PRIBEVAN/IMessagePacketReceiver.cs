@@ -13,4 +13,11 @@ namespace PRIBEVAN
         /// </summary>
         void OnMessagePacket(TPacketData data);
     }
+
+    /// <summary>
+    /// Non-generic base of IMessagePacketReceiver&lt;TPacketData&gt;.
+    /// </summary>
+    public interface IMessagePacketReceiver : IEventSystemHandler
+    {
+    }
 }

@@ -1,4 +1,3 @@
-using PRIBEVAN.Timers;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -90,9 +90,9 @@ namespace PRIBEVAN {
 
 			// Seeded straight away because the handler only fires on later changes. Without this,
 			// the context args would stay empty until the first switch.
-			Game.Register("ChosenCharacter", OnChosenCharacterChanged);
+			GlobalProperties.Register("ChosenCharacter", OnChosenCharacterChanged);
 			// pre-seed before changes are applied
-			OnChosenCharacterChanged(Game.GetProperty("ChosenCharacter"));
+			OnChosenCharacterChanged(GlobalProperties.Instance["ChosenCharacter"]);
 
 			if( OnLanguageUpdated != null)
 			{
@@ -117,7 +117,7 @@ namespace PRIBEVAN {
 		{
 			if (string.IsNullOrEmpty(_chosenCharacterContextArgs))
 			{
-				return "ChildsName=" + Game.Get<string>("ChosenCharacter", "Klaus");
+				return "ChildsName=" + GlobalProperties.Get<string>("ChosenCharacter", "Klaus");
 			}
 			
 			return _chosenCharacterContextArgs;
@@ -133,13 +133,13 @@ namespace PRIBEVAN {
 		{
 			get
 			{
-				if (GameRules.I.GetKeys<ILocalisationLanguage>().Length == 0)
+				if (FrameworkRules.Instance.GetKeys<ILocalisationLanguage>().Length == 0)
 				{					
 					Log.ErrorOnce("Localisation","HasDefaultLangauge", "No language rules specified, defaulting to English");
 					return FallbackDefaultLanguageKey;
 				}
 
-				string defaultKey = GameRules.I.GetDefaultKey<ILocalisationLanguage>();
+				string defaultKey = FrameworkRules.GetDefaultKey<ILocalisationLanguage>();
 
 				if (!string.IsNullOrEmpty(defaultKey))
 				{
@@ -290,7 +290,7 @@ namespace PRIBEVAN {
 		{
 			// If we don't contain the language rule, it isn't loaded
 
-			if (!GameRules.I.Contains<ILocalisationLanguage>(language))
+			if (!FrameworkRules.Contains<ILocalisationLanguage>(language))
 			{
 				return false;
 			}
@@ -305,7 +305,7 @@ namespace PRIBEVAN {
 
 		public bool CanTranslationBeReloaded(string language)
 		{
-			return GameRules.I.Get<ILocalisationLanguage>(language).CanBeReloaded();
+			return FrameworkRules.Get<ILocalisationLanguage>(language).CanBeReloaded();
 		}
 
 		public static bool UpdateUI(ILocalisedUI ui)
@@ -326,12 +326,12 @@ namespace PRIBEVAN {
 				return false;
 			}
 
-			if (!GameRules.I.Contains<ILocalisationLanguage>(language))
+			if (!FrameworkRules.Contains<ILocalisationLanguage>(language))
 			{
 				return false;
 			}
 
-			var languageRule = GameRules.I.Get<ILocalisationLanguage>(language);
+			var languageRule = FrameworkRules.Get<ILocalisationLanguage>(language);
 
 			try
 			{
@@ -359,7 +359,7 @@ namespace PRIBEVAN {
 
 		public void UnloadLanguage(string language)
 		{
-			if(!GameRules.I.Contains<ILocalisationLanguage>(language))
+			if(!FrameworkRules.Contains<ILocalisationLanguage>(language))
 			{
 				return;
 			}
@@ -393,7 +393,7 @@ namespace PRIBEVAN {
 
 		private bool LoadLanguageInternal(string language, bool minimal)
 		{
-			if(!GameRules.I.Contains<ILocalisationLanguage>(language))
+			if(!FrameworkRules.Contains<ILocalisationLanguage>(language))
 			{
 				return false;
 			}
@@ -403,7 +403,7 @@ namespace PRIBEVAN {
 				_translations = new Dictionary<string, LocalisedText>();
 			}
 
-			var rule = GameRules.I.Get<ILocalisationLanguage>(language);
+			var rule = FrameworkRules.Get<ILocalisationLanguage>(language);
 			if(minimal)
 			{
 				// Prebuilt loading passes the callback straight to LoadPrebuilt. Full loading runs
@@ -439,7 +439,7 @@ namespace PRIBEVAN {
 		{
 			get
 			{
-				return GameRules.I.Get<ILocalisationLanguage>(Language);
+				return FrameworkRules.Get<ILocalisationLanguage>(Language);
 			}
 		}
 
@@ -452,7 +452,7 @@ namespace PRIBEVAN {
 			get
 			{
 				var language = AppSettings.GetPlayerPref(_selectedPlayerPrefsEntry, DefaultLanguage, true);
-				if(GameRules.I.Contains<ILocalisationLanguage>(language))
+				if(FrameworkRules.Contains<ILocalisationLanguage>(language))
 				{
 					return language;
 				}
@@ -463,7 +463,7 @@ namespace PRIBEVAN {
 			// saved straight away.
 			private set
 			{
-				if(!GameRules.I.Contains<ILocalisationLanguage>(value))
+				if(!FrameworkRules.Contains<ILocalisationLanguage>(value))
 				{
 					Log.Error("Localisation","Language does not exist '"+value+"'");
 					return;
@@ -522,7 +522,7 @@ namespace PRIBEVAN {
 
 		private void ChangeLanguageInternal(string newLanguage, bool prebuilt)
 		{
-			if(!GameRules.I.Contains<ILocalisationLanguage>(newLanguage))
+			if(!FrameworkRules.Contains<ILocalisationLanguage>(newLanguage))
 			{
 				return;
 			}

@@ -14,6 +14,7 @@ namespace PRIBEVAN
         public const string BETA = "BETA";
         public const string DEVELOPMENT_BUILD = "DEVELOPMENT_BUILD";
         public const string UNITY_EDITOR = "UNITY_EDITOR";
+        public const string Property = "Property";
 
         public static readonly string MultipleCallsFormat = "[Multiple: {0}] {1}";
         private static bool UseTimestampPrefix = true;

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using PRIBEVAN.Events;
-using PRIBEVAN.Partner;
+using Partner;
 using PRIBEVAN.Storage;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;

@@ -76,7 +76,7 @@ namespace PRIBEVAN
         where TMessageID : struct, IConvertible, IFormattable
         {
             MessageManager messages = UnmanagedSingleton<MessageManager>.Instance;
-            MessageGroup root = messages.GetGroup("root");
+            IMessageDispatchGroup root = messages.GetGroup("root");
 
             DispatchToMany(root.GameObjects, messageID);
         }
@@ -164,7 +164,7 @@ namespace PRIBEVAN
             where TMessageID : struct, IConvertible, IFormattable
         {
             MessageManager messages = UnmanagedSingleton<MessageManager>.Instance;
-            MessageGroup root = messages.GetGroup("root");
+            IMessageDispatchGroup root = messages.GetGroup("root");
 
             DispatchToMany(root.GameObjects, messageID, arg1);
         }
@@ -244,7 +244,7 @@ namespace PRIBEVAN
         where TData : struct, IMessagePacketData
         {
             MessageManager messages = UnmanagedSingleton<MessageManager>.Instance;
-            MessageGroup root = messages.GetGroup("root");
+            IMessageDispatchGroup root = messages.GetGroup("root");
 
             DispatchPacketToMany(root.GameObjects, data);
         }

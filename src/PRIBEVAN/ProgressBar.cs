@@ -134,7 +134,7 @@ namespace PRIBEVAN
 
             _targetPercentage = percentage;
             _currentPercentage = percentage;
-            if (_type == ProgressBarType.Circular)
+            if (_type == ProgressBarType.Image)
             {
                 _fillImage.fillAmount = _currentPercentage;
             }

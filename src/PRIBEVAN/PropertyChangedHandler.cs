@@ -33,7 +33,7 @@ namespace PRIBEVAN
 
             // The conditional is built once, here. With NONE no conditional exists and every
             // change fires.
-            if (_condition != ConditionalOperator.NONE)
+            if (_condition != ConditionalOperator.None)
             {
                 _conditional = GamePropertyConditionalValue.CreateConditional(_name, _condition, _is);
             }
@@ -77,7 +77,7 @@ namespace PRIBEVAN
 
         protected virtual void OnPropertyChanged(GameProperty property)
         {
-            if (_condition == ConditionalOperator.NONE)
+            if (_condition == ConditionalOperator.None)
             {
                 Run();
                 PropertyChanged.Invoke(property);

@@ -1,13 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using PRIBEVAN.Coroutines;
-using PRIBEVAN.Dev;
-using PRIBEVAN.Localisation.Service;
-using PRIBEVAN.Managers.Loading;
 using PRIBEVAN.Scenes;
-using PRIBEVAN.Services;
-using PRIBEVAN.Threads;
 using PRIBEVAN.Utils;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,11 +1,4 @@
 using System.Collections.Generic;
-using PRIBEVAN.Dev;
-using PRIBEVAN.GameProperties;
-using PRIBEVAN.GameProperties.Conditions;
-using PRIBEVAN.GameProperties.Execute;
-using PRIBEVAN.GameProperties.Service;
-using PRIBEVAN.GameProperties.Service.EventService;
-using PRIBEVAN.Services;
 using Newtonsoft.Json;
 using UnityEngine;
 

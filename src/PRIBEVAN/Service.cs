@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using PRIBEVAN.Partner;
 using PRIBEVAN.Storage;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using PRIBEVAN.Audio;
+using Audio;
 using PRIBEVAN.Events;
 
 namespace PRIBEVAN

@@ -323,7 +323,7 @@ namespace PRIBEVAN
             _initialEntrances = new List<Collider>();
             _initialExits = new List<Collider>();
 
-            if(_condition != ConditionalOperator.Always)
+            if(_condition != ConditionalOperator.None)
             {
                 // The conditional is built once at awake, so later changes to the name, operator
                 // or value have no effect.
@@ -405,7 +405,7 @@ namespace PRIBEVAN
             // passing.
             if( string.IsNullOrEmpty( _conditionName ) ) return true;
 
-            if(_condition == ConditionalOperator.Always) return true;
+            if(_condition == ConditionalOperator.None) return true;
 
             if (_conditional == null) return true;
 

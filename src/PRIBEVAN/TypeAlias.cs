@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using PRIBEVAN.Checkpoints;
-using PRIBEVAN.Dialogues;
-using PRIBEVAN.Options;
 using PRIBEVAN.Storage;
-using PRIBEVAN.Variables;
-using PRIBEVAN.WelcomeMat;
 using Newtonsoft.Json;
 using UnityEngine;
 

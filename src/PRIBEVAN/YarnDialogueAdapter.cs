@@ -2,14 +2,10 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Text;
-using DataModel;
-using DataModel.Analytics;
 using RTLTMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
-using YarnCore;
-using NodeState = YarnCore.NodeState;
 
 namespace PRIBEVAN
 {
@@ -498,7 +494,7 @@ namespace PRIBEVAN
 
 			var playNode = dialogueEvent.Sequence;
 
-			_yarnRunDialogueCoroutine = Singleton<DialogueService>.Instance.StartCoroutine( Yarn.RunDialogue( playNode, dialogueEvent.Text, dialogueEvent.Delay, dialogueEvent ) );
+			_yarnRunDialogueCoroutine = Singleton<DialogueService>.Instance.StartCoroutine( Yarn.RunDialogue( playNode, dialogueEvent.Text, dialogueEvent.DialogueDelay, dialogueEvent ) );
 		}
 
 		public override void Stop()

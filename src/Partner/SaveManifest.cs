@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using JsonPropertyAttribute = Newtonsoft.Json.JsonPropertyAttribute;
+using PRIBEVAN;
 
 namespace Partner
 {

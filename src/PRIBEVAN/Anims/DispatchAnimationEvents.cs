@@ -101,7 +101,7 @@ namespace PRIBEVAN.Anims
 				return;
 			}
 
-			if( _dispatchMode == DispatchAnimationEventMode.Dispatch )
+			if( _dispatchMode == DispatchAnimationEventMode.GameObject )
 			{
 				_animator.gameObject.Dispatch<TMessage>( _animator, _stateInfo );
 				return;

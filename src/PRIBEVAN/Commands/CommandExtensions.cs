@@ -30,7 +30,7 @@ namespace PRIBEVAN.Commands
                 return;
             }
 
-            parentComponent.DispatchTargetted<PRIBEVAN.GoalCompleted>(parent.ChildDispatchMode, parent.ChildDispatchTargetting, goal.Name);
+            parentComponent.DispatchTargetted<PRIBEVAN.Events.GoalCompleted>(parent.ChildDispatchMode, parent.ChildDispatchTargetting, goal.Name);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using PRIBEVAN.Events;
 using UnityEngine;
 
 namespace PRIBEVAN.Commands

@@ -1,3 +1,4 @@
+using PRIBEVAN.Events;
 using UnityEngine;
 
 namespace PRIBEVAN.Commands

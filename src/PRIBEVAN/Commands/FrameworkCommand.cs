@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
-using PRIBEVAN.Audio;
+using Audio;
 
 namespace PRIBEVAN.Commands
 {
@@ -71,8 +71,7 @@ namespace PRIBEVAN.Commands
 			if (_panel != null)
 			{
 				defaultCommands.Add("UI/Enable", new EnableUICommand(_panel));
-				// The "UI/Disable" key is built with EnableUICommand.
-				defaultCommands.Add("UI/Disable", new EnableUICommand(_panel));
+				defaultCommands.Add("UI/Disable", new DisableUICommand(_panel));
 				defaultCommands.Add("UI/Toggle", new ToggleUICommand(_panel));
 			}
 			// Audio commands share the audio name, so one handler plays and stops the same sound

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
+using PRIBEVAN.Events;
 using UnityEngine;
 using UnityEngine.Serialization;
-using PRIBEVAN.Audio;
+using Audio;
 
 
 namespace PRIBEVAN.Commands

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace PRIBEVAN.Commands
 {
-	using Framework;
 
 	/// <summary>
 	/// Sets a prepared GameProperty as a global value.

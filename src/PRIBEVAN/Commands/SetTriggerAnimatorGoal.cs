@@ -1,6 +1,5 @@
 using UnityEngine;
 using PRIBEVAN.Commands;
-using UnityEngine.Animations;
 using UnityEngine.EventSystems;
 
 namespace PRIBEVAN.Commands

@@ -1,5 +1,4 @@
 using PRIBEVAN.Commands;
-using PRIBEVAN.Functions;
 using PRIBEVAN.Storage;
 using System;
 using System.Collections;

@@ -1,7 +1,5 @@
 using Angora.Extension;
-using Angora.SingletonSystem;
 using PRIBEVAN.Loggers;
-using PRIBEVAN.Types;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using Angora.Extension;
-using Angora.SingletonSystem;
 using PRIBEVAN.Loggers;
-using PRIBEVAN.Types;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Angora.Extension;
-using Angora.SingletonSystem;
 using PRIBEVAN.Loggers;
 using JetBrains.Annotations;
 using System;
@@ -14,7 +13,7 @@ namespace PRIBEVAN.Events
     /// Root dispatch group and message registry. Broadcasts go to the root group's own objects
     /// only.
     /// </summary>
-    public class MessageManager : UnmanagedSingleton<MessageManager>, IMessageDispatchGroup
+    public class MessageManager : UnmanagedSingleton<MessageManager>, IMessageDispatchGroup, ISingleton
     {
         public const string RootGroupName = "root";
 

@@ -13,40 +13,6 @@ using Debug = PRIBEVAN.Log;
 
 namespace PRIBEVAN.Localisation
 {
-    public interface ILocalisationLanguage : INamed
-    {
-        string DisplayName { get; }
-
-        string FlagResource { get; }
-        string DefaultOverrideFontResource { get; }
-        bool IsPrePackaged { get; }
-        bool IncludesSchoolTranslation { get; }
-        string PackagedHashStringAndroid { get; }
-        string PackagedHashStringIOS { get; }
-        string AssetBundleName { get;}
-        string CultureInfoShortCode { get; }
-
-        /// <summary>
-        /// Will return null if a SharedFontResource doesn't exist, this is considered
-        /// a problem and will cause an error. Most fonts do not have specific overrides
-        /// So in the APP editor you will notice that they'll point to the same Shared Font Resource
-        /// </summary>
-        /// <param name="currentFont"></param>
-        /// <returns></returns>
-        TMP_FontAsset GetOverrideFont(TMP_FontAsset currentFont);
-
-        void UpdateStyle(ILocalisedUI ui);
-
-        void UpdateAlignment(ILocalisedUI ui);
-
-        bool CanBeReloaded();
-        bool HasBundleLoadedOrInCache();
-        bool IsLanguageReady();
-        void LoadBundleContent(AssetBundle bundle);
-        IEnumerator LoadBundle();
-
-    }
-
     /// <summary>
     /// Holds one language's settings; loaded bundles and the loaded flag live in
     /// LocalisationService, keyed by Name.

@@ -9,7 +9,7 @@ namespace PRIBEVAN.Utils
     /// Values are held through WeakReference, so this dictionary never keeps them alive. Reading
     /// members remove any collected entries they come across, so reads also modify the dictionary.
     /// </summary>
-    public class WeakDictionary<TKey, TValue> : ICollection where TValue : class
+    public class WeakDictionary<TKey, TValue> : ICollection, IEnumerable<KeyValuePair<TKey, System.WeakReference>> where TValue : class
     {
         protected Dictionary<TKey, System.WeakReference> _objectReferences;
 
@@ -223,9 +223,14 @@ namespace PRIBEVAN.Utils
             ((ICollection)_objectReferences).CopyTo(array, index);
         }
 
-        public IEnumerator GetEnumerator()
+        public IEnumerator<KeyValuePair<TKey, System.WeakReference>> GetEnumerator()
         {
             return _objectReferences.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
 
         private bool IsAliveSafe(System.WeakReference weakRef, out object localStrongRef)

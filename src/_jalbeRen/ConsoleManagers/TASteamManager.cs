@@ -1,10 +1,8 @@
 using UnityEngine;
 using _jalbeRen.TACoreUtils.Core;
 using _jalbeRen.TACoreUtils.Achievements;
-using _jalbeRen.TACoreUtils.NetworkSystem;
 using Steamworks;
 using _jalbeRen.TACoreUtils.InputManager;
-using _jalbeRen.TACoreUtils.Cutscene;
 
 namespace _jalbeRen.ConsoleManagers
 {

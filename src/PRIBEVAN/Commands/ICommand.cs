@@ -1,0 +1,9 @@
+namespace PRIBEVAN.Commands
+{
+	/// <summary>
+	/// Anything that can be run as a command. Run comes from IRun.
+	/// </summary>
+	public interface ICommand : IRun
+	{
+	}
+}

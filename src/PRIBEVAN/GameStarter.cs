@@ -1,0 +1,46 @@
+using Lantaro.MyChild;
+using PRIBEVAN.Events;
+using PRIBEVAN.Quality;
+using UnityEngine;
+
+namespace PRIBEVAN
+{
+    /// <summary>
+    /// The start of the game, held by the first scene: creates the services on objects kept across
+    /// scene loads, loads the rule sets, and pulses GameLoaded once every service is set up.
+    /// </summary>
+    public class GameStarter : MonoBehaviour
+    {
+        void Awake()
+        {
+            FrameworkRules.Instance.LoadAllRules();
+            GlobalProperties.Instance.LoadAllRules();
+            InternalProperties.Instance.LoadAllRules();
+
+            CreateService<ServiceManager>().OnAllServicesSetup += OnAllServicesSetup;
+            CreateService<Game>();
+            CreateService<SceneService>();
+            CreateService<LoadingService>();
+            CreateService<QualitySettingService>();
+            CreateService<GameEventService>();
+            CreateService<LocalisationService>();
+            CreateService<DialogueService>();
+            CreateService<ModalService>();
+            CreateService<AssetBundleService>();
+            CreateService<DebugFunctions>();
+        }
+
+        static T CreateService<T>() where T : Component
+        {
+            var serviceObject = new GameObject(typeof(T).Name);
+            DontDestroyOnLoad(serviceObject);
+            return serviceObject.AddComponent<T>();
+        }
+
+        void OnAllServicesSetup()
+        {
+            ServiceManager.Instance.FinishedPulse = true;
+            MessageManager.BroadcastStatic<GameLoaded>();
+        }
+    }
+}

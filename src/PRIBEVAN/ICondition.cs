@@ -1,0 +1,9 @@
+namespace PRIBEVAN
+{
+	/// <summary>
+	/// Marks a condition.
+	/// </summary>
+	public interface ICondition
+	{
+	}
+}

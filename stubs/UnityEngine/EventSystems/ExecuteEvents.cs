@@ -1,0 +1,78 @@
+// Stand-in for UnityEngine.EventSystems.ExecuteEvents (the Unity engine is not available here):
+// sends an event to the components of one object that implement a handler interface, or to the
+// first object up the hierarchy that has one. As in Unity, a Behaviour only receives while it is
+// active and enabled, and an exception thrown by a handler is logged and does not stop the others.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
+        public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
+        public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
+
+        public static T ValidateEventData<T>(BaseEventData data) where T : class
+        {
+            if (data != null && !(data is T))
+                throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T));
+            return data as T;
+        }
+
+        static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
+        {
+            var found = new List<T>();
+            if (go == null || !go.activeInHierarchy) return found;
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                if (!(c is T)) continue;
+                var b = c as Behaviour;
+                if (b != null && !b.isActiveAndEnabled) continue;
+                found.Add((T)(object)c);
+            }
+            return found;
+        }
+
+        /// <summary>Calls the functor on every live component of target implementing T; true when there was at least one.</summary>
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            List<T> handlers = Handlers<T>(target);
+            foreach (T handler in handlers)
+            {
+                try { functor(handler, eventData); }
+                catch (Exception e) { UnityStandIn.LogException(e); }
+            }
+            return handlers.Count > 0;
+        }
+
+        /// <summary>Executes on the first object from root up through its parents that handles T; returns that object or null.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            if (root == null) return null;
+            for (Transform t = root.transform; t != null; t = t.parent)
+            {
+                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
+                if (eventData != null && eventData.used) break;
+            }
+            return null;
+        }
+
+        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler { return Handlers<T>(go).Count > 0; }
+
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            if (root == null) return null;
+            for (Transform t = root.transform; t != null; t = t.parent)
+                if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
+            return null;
+        }
+    }
+}

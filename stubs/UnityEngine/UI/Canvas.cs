@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.Canvas and CanvasGroup (uGUI's root and group components; the Unity
+// engine is not available here): they keep the values the game sets. Nothing is drawn.
+namespace UnityEngine
+{
+    public sealed class Canvas : Behaviour
+    {
+        [SerializeField] int m_SortingOrder;
+
+        public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        [SerializeField] float m_Alpha = 1f;
+        [SerializeField] bool m_Interactable = true;
+        [SerializeField] bool m_BlocksRaycasts = true;
+        [SerializeField] bool m_IgnoreParentGroups;
+
+        public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
+        public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
+        public bool ignoreParentGroups { get { return m_IgnoreParentGroups; } set { m_IgnoreParentGroups = value; } }
+    }
+}

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using PRIBEVAN;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The host's part for the tests: a fresh stand-in world over the repository's Assets folder and a
+/// persistent-data folder of the test's own, started through the game's start class.
+/// </summary>
+public static class World
+{
+    public static readonly string Root = FindRoot();
+    public static string PersistentPath { get; private set; }
+
+    /// <summary>Resets the world; the same persistent folder is kept when given, as a restart would.</summary>
+    public static void Reset(string persistentPath = null)
+    {
+        PersistentPath = persistentPath ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(PersistentPath);
+        UnityStandIn.Reset(Path.Combine(Root, "Assets"), PersistentPath);
+    }
+
+    /// <summary>Resets the world and starts the game; returns once GameLoaded went out.</summary>
+    public static GameStarter Start(string persistentPath = null)
+    {
+        Reset(persistentPath);
+        var starter = new GameObject("Start").AddComponent<GameStarter>();
+        Assert.True(UnityStandIn.RunUntil(() => ServiceManager.HasInstance(false) && ServiceManager.Instance.FinishedPulse, 2000), "the game did not load");
+        return starter;
+    }
+
+    static string FindRoot()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+        return dir;
+    }
+}
