@@ -18,7 +18,7 @@ public class IgnoreCollisions : MonoBehaviour
 
 	private List<Collider> _runtimeIgnoreColliders;
 
-	void Start()
+	void Awake()
 	{
 		// GetComponents covers only this object, not its children. It is read once, so colliders
 		// added later are not paired with the ignore lists.
@@ -31,7 +31,7 @@ public class IgnoreCollisions : MonoBehaviour
 		DisableCollisionWithLists();
 	}
 
-	void OneEnable()
+	void OnEnable()
 	{
 		DisableCollisionWithLists();
 	}

@@ -44,11 +44,7 @@ public class PacketWriter
     public void Write(float value) { writer.Write(value); }
     public void Write(double value) { writer.Write(value); }
 	public void Write(byte[] value) { writer.Write(value); }
-	/// <summary>
-	/// The prefix is value.Length in UTF-16 chars, which equals the UTF-8 byte count only for ASCII
-	/// text.
-	/// </summary>
-	public void Write(string value) { writer.Write((uint)value.Length); writer.Write(Encoding.UTF8.GetBytes(value)); }
+	public void Write(string value) { var bytes = Encoding.UTF8.GetBytes(value); writer.Write((uint)bytes.Length); writer.Write(bytes); }
 
 	byte[] buffer = new byte[128 * 1024];
 	MemoryStream packet;

@@ -11,7 +11,8 @@ public class WebCamStreamer
 
 	public WebCamStreamer()
 	{
-		
+		foreach (var device in UnityEngine.WebCamTexture.devices)
+			devices.Add(new RemoteWebCamDevice(device));
 	}
 	/// <summary>
 	/// Returns the first device whose name matches exactly, or null when none does.

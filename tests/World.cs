@@ -32,9 +32,12 @@ public static class World
         return starter;
     }
 
-    static string FindRoot()
+    static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string sourceFile = null)
     {
         string dir = AppContext.BaseDirectory;
+        while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
+        if (dir != null) return dir;
+        dir = Path.GetDirectoryName(sourceFile); // built with --artifacts-path: the output is outside the tree
         while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln"))) dir = Path.GetDirectoryName(dir);
         return dir;
     }

@@ -37,18 +37,17 @@ namespace Fabric
         /// <summary>
         /// Derives the label from the Fabric event name. "BattleMusic" gives "Music/Battle",
         /// "WindAmbience" gives "Ambience/Wind", "SFX/Door" is kept as is, and "Step" gives
-        /// "SFX/Step". The cut is at the first occurrence of the suffix, so "MusicBoxMusic" gives
-        /// "Music/".
+        /// "SFX/Step".
         /// </summary>
         public void Update(string defaultName)
         {
             if (defaultName.EndsWith("Music"))
             {
-                Name = "Music/" + defaultName.Substring(0, defaultName.IndexOf("Music"));
+                Name = "Music/" + defaultName.Substring(0, defaultName.LastIndexOf("Music"));
             }
             else if (defaultName.EndsWith("Ambience"))
             {
-                Name = "Ambience/" + defaultName.Substring(0, defaultName.IndexOf("Ambience"));
+                Name = "Ambience/" + defaultName.Substring(0, defaultName.LastIndexOf("Ambience"));
             }
             else if (defaultName.StartsWith("SFX/"))
             {
@@ -56,7 +55,7 @@ namespace Fabric
             }
             else if (defaultName.EndsWith("SFX"))
             {
-                Name = "SFX/" +  defaultName.Substring(0, defaultName.IndexOf("SFX"));
+                Name = "SFX/" +  defaultName.Substring(0, defaultName.LastIndexOf("SFX"));
             }
             else
             {

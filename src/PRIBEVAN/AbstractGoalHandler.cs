@@ -13,7 +13,7 @@ namespace PRIBEVAN
     /// Runs child goal commands either all at once or in series, one awaited goal at a time, and
     /// runs _onCompleted when none remain.
     /// </summary>
-    public abstract class AbstractGoalHandler : AbstractHandler, IGoalCommandHandler
+    public abstract class AbstractGoalHandler : AbstractHandler, IGoalCommandHandler, IGoalCompleted
     {
         [SerializeField]
         private List<CommandBehaviour> _onCompleted;
@@ -139,9 +139,8 @@ namespace PRIBEVAN
             
             // Commands run in order from the given one; a goal stops the chain to be awaited,
             // while plain commands are reported complete at once.
-            for(var i = joined; i < Command.Count; i++)
+            foreach(var current in Command.GetRange(joined, Command.Count - joined))
             {
-                var current = Command[i];
                 base.InvokeCommand(current, context);
 
                 if(current is IGoal)
@@ -151,7 +150,11 @@ namespace PRIBEVAN
 
                 OnCompleted(current);
             }
-            
+
+            if(Command.Count == 0)
+            {
+                Complete();
+            }
         }
         
         public void GoalCompleted( string goalName )
@@ -163,8 +166,7 @@ namespace PRIBEVAN
                 return;
             }
             
-            // In parallel mode nothing is removed here; completion fires only once the list is
-            // empty.
+            // Completion fires only once the list is empty.
             if(_executionMode == Execute.InParallel)
             {
                 CompleteGoal(goalName);
@@ -288,6 +290,13 @@ namespace PRIBEVAN
         
         private void CompleteGoal( String goalName )
         {
+            var goal = Command.FindNamed( goalName);
+
+            if(goal != null)
+            {
+                OnCompleted(goal);
+            }
+
             if(Command.Count == 0)
             {
                 Complete();
@@ -308,16 +317,19 @@ namespace PRIBEVAN
                 }
                 else
                 {
-                    // Continues the series from the completed goal's position with the last target
+                    // Continues the series from the first remaining command with the last target
                     // used.
-                    InvokeCommand(goal, _lastTarget);
+                    InvokeCommand(First, _lastTarget);
                 }
             }
         }
 
+        /// <summary>
+        /// The completed command leaves the list, so the handler completes once it is empty.
+        /// </summary>
         protected virtual void OnCompleted(ICommand command)
         {
-
+            Command.Remove((CommandBehaviour)command);
         }
 
         protected virtual void OnAdded(ICommand command)
@@ -353,8 +365,7 @@ namespace PRIBEVAN
 
         public bool IsComplete()
         {
-            // True while any command remains, not when the list is empty.
-            return Command.Count > 0;
+            return Command.Count == 0;
         }
         #endregion
 

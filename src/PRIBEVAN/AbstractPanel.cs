@@ -302,11 +302,13 @@ namespace PRIBEVAN
 		/// <param name="value">The state of the property.</param>
 		public virtual void SetEnabled(bool value)
 		{
-			// Cancels the delayed start-disabled call so an explicit request wins over it.
+			// Cancels the delayed start-disabled call and a waiting delayed request (whose coroutine
+			// the transition stops) so an explicit request wins over them.
 			if (IsInvoking())
 			{
 				CancelInvoke();
 			}
+			_isWaitingToFade = false;
 
 			if (TargetState == value)
 			{

@@ -80,12 +80,11 @@ namespace PRIBEVAN
 		}
 
 		/// <summary>
-		/// Any non-empty _named runs on every keyframe without comparing it to keyframeEvent. The
-		/// regex is only consulted when _named is empty.
+		/// Runs when the keyframe event equals _named, or else matches _matchingRegex.
 		/// </summary>
 		public void AnimationKeyframe( string keyframeEvent )
 		{
-			if (!string.IsNullOrEmpty( _named ))
+			if (!string.IsNullOrEmpty( _named ) && _named == keyframeEvent)
 			{
 				Run();
 				return;

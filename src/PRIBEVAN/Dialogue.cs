@@ -27,8 +27,9 @@ namespace PRIBEVAN
     /// ===
     /// </code>
     /// Header lines come before "---" and a node ends at "===". In the body, "Name: text" is a line
-    /// said by Name (the speaker part is optional), "[[Label|Target]]" an answer, "[[Target]]" a jump,
-    /// and "&lt;&lt;…&gt;&gt;" a command: set, if / elseif / else / endif, stop, or anything the
+    /// said by Name (the speaker part is optional), "$x" in it the game property x, "[[Label|Target]]"
+    /// an answer, "[[Target]]" a jump when it is the node's only link (an answer labelled Target
+    /// otherwise), and "&lt;&lt;…&gt;&gt;" a command: set, if / elseif / else / endif, stop, or anything the
     /// implementation runs (custom macros, wait, tell). A trailing "#line:key" names the line's
     /// localisation key. Lines starting with "//" are comments.
     /// </summary>
@@ -312,7 +313,6 @@ namespace PRIBEVAN
                     var result = new NodeResult();
                     yield return RunBody(node, firstLine, options, result);
                     stop = result.Stop;
-                    next = result.Jump;
 
                     if (!stop && next == null && options.Count > 0)
                     {
@@ -372,15 +372,18 @@ namespace PRIBEVAN
             OnNodeVisited.Invoke(node.title);
         }
 
+        /// <summary>
+        /// Records the run's statistics and clears IsRunning before the complete events, so a
+        /// listener that throws cannot leave the runner stuck.
+        /// </summary>
         private void Complete()
         {
-            OnChatComplete.Invoke(StartingNode);
-
             var statistics = new DialogueTreeStatistics();
             statistics.GetStatsFromVisitedNodes(_completedTrees.Count);
             _completedTrees.Add(statistics);
 
             IsRunning = false;
+            OnChatComplete.Invoke(StartingNode);
             OnDialogueComplete.Invoke(StartingNode);
         }
 
@@ -396,7 +399,6 @@ namespace PRIBEVAN
         private class NodeResult
         {
             public bool Stop;
-            public string Jump;
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace PRIBEVAN
     /// Fades the owner in and out through a CanvasGroup and deactivates the GameObject once it is
     /// fully faded out.
     /// </summary>
-    public class FadeOffUIBehaviour : AbstractUIBehaviour, IFadeable
+    public class FadeOffUIBehaviour : AbstractUIBehaviour, IEnableOverTime, IDisableOverTime, IFadeable
     {
         public float FadeTime { get; private set; }
         public override bool IsDisablingObjects => true;
@@ -61,12 +61,10 @@ namespace PRIBEVAN
             {
                 Owner.SetActive(true);
             }
-            // On the instant path alpha stays at 0 and neither onComplete nor OnEnabledCompleted
-            // is called.
+            // On the instant path alpha jumps to 1 and the completion below runs at once.
             if (FadeTime == 0f)
             {
-                canvasGroup.interactable = true;
-                yield break;
+                canvasGroup.alpha = 1f;
             }
 
             // At 60 fps with FadeTime 1, the step is about 0.025, so the fade takes roughly 40
@@ -99,9 +97,7 @@ namespace PRIBEVAN
             }
             if (FadeTime == 0f)
             {
-                Owner.SetActive(false);
-                canvasGroup.interactable = false;
-                yield break;
+                canvasGroup.alpha = 0f;
             }
 
             while (canvasGroup.alpha > 0f)
@@ -123,7 +119,7 @@ namespace PRIBEVAN
     /// Like FadeOffUIBehaviour, but it only hides through alpha, raycasts and interactability, and
     /// never deactivates the GameObject.
     /// </summary>
-    public class HideUIBehaviour : AbstractUIBehaviour, IFadeable
+    public class HideUIBehaviour : AbstractUIBehaviour, IEnableOverTime, IDisableOverTime, IFadeable
     {
         public float FadeTime { get; private set; }
         public override bool IsDisablingObjects => false;

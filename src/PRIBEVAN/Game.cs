@@ -215,9 +215,7 @@ namespace PRIBEVAN
 
         private void OnExternalPauseChange(bool pauseStatus)
         {
-            _isPaused = pauseStatus;
-
-            if (_isPaused)
+            if (pauseStatus)
             {
                 PauseGame();
             }
@@ -722,7 +720,7 @@ namespace PRIBEVAN
 
         public static void RefreshRegister()
         {
-            foreach(var cache in _cache)
+            foreach(var cache in Cache)
             {
                 //remove missing objects, but this won't remove valid objects that happen to be stopped (e.g. using DontDestroyOnLoad to host the objects)
                 cache.Value.ForcedClearMissingValues();
@@ -736,7 +734,7 @@ namespace PRIBEVAN
         private static void CleanCache()
         {
             var keysToRemove = new List<Type>();
-            foreach (var keyValuePair in _cache)
+            foreach (var keyValuePair in Cache)
             {
                 if(keyValuePair.Value.NonNullableUnityObjectCount == 0)
                 {

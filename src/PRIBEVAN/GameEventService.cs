@@ -143,6 +143,7 @@ namespace PRIBEVAN
 
         protected override void LateUpdate()
         {
+            base.LateUpdate();
             // Queued events are not retried until Game.IsReady reports true.
             if (!Game.IsReady()) return;
 

@@ -52,7 +52,7 @@ namespace PRIBEVAN
             {
                 Owner.SetActive(true);
             }
-            if (FadeTime == 0f) yield break;
+            if (FadeTime == 0f) canvasGroup.alpha = 1f;
             while (canvasGroup.alpha < 1f)
             {
                 // FadeTime acts as a rate, so a larger value fades faster. For example, FadeTime 2
@@ -75,12 +75,7 @@ namespace PRIBEVAN
             canvasGroup.alpha = 1f;
             // Alpha is set to 1 first, so an inactive owner ends fully opaque with no fade.
             if (!Owner.activeSelf) yield break;
-            if (FadeTime == 0f)
-            {
-                canvasGroup.interactable = false;
-                canvasGroup.blocksRaycasts = false;
-                yield break;
-            }
+            if (FadeTime == 0f) canvasGroup.alpha = 0f;
             while (canvasGroup.alpha > 0f)
             {
                 var effectivAddition = FadeTime * Time.smoothDeltaTime * _fadeMultiplier;

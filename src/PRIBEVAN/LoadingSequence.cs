@@ -135,11 +135,11 @@ namespace PRIBEVAN
             // edge case handling.. basically at the tail end of the loading sequence our progress should read 1.0
             float completed = LoadTask.GetTotalSize(_completedTasks);
             float remaining = LoadTask.GetTotalSize(_tasks);
-            if ( completed == 0f || remaining == 0f )
+            if ( remaining == 0f )
                 return 1f;
             
             float total = completed + remaining;
-            return remaining / total;
+            return completed / total;
         }
     }
 }

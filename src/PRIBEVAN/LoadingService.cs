@@ -166,7 +166,7 @@ namespace PRIBEVAN
 
 			// Update while the sequence is active
 
-			while(_loadingSequence.IsLoading)
+			while(HasSequence)
 			{
 				// Ensure process is not taking too long
 
@@ -199,7 +199,7 @@ namespace PRIBEVAN
 				if(Mathf.Approximately(currentProgress, 1))
 				{
 					Log.ErrorIf("Loading", _loadingSequence.IsLoading, "Loading is completing, yet it had remaining tasks\n: " + string.Join("\n", _loadingSequence.GetRemainingTasks()));
-					yield break;
+					break;
 				}
 			}
 

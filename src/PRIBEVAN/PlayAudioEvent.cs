@@ -40,9 +40,7 @@ namespace PRIBEVAN
 
 		protected override bool InvokeInternal()
 		{
-			// After OnInitialise an unset name holds GameEvent.Undefined, which this check does
-			// not catch.
-			if (string.IsNullOrEmpty( AudioEvent ))
+			if (GameEvent.IsNullOrUndefined( AudioEvent ))
 			{
 				Log.Error( "Events", $"AudioEvent '{AudioEvent}' was not specified." );
 				return false;

@@ -23,7 +23,7 @@ namespace PRIBEVAN
         /// </summary>
         protected override bool InvokeInternal()
         {
-            if (string.IsNullOrEmpty(AudioEvent))
+            if (IsNullOrUndefined(AudioEvent))
             {
                 Log.Error("Events", "AudioEvent '" + AudioEvent + "' was not specified.", null);
                 return false;

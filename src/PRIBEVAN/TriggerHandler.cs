@@ -70,7 +70,7 @@ namespace PRIBEVAN
         protected WeakDictionary<int, GameObject> _gameObjects;
 
         /// <summary>
-        /// Enter and exit events that arrive before the trigger is loaded are kept here and
+        /// Enter and exit events that arrive before the game is loaded are kept here and
         /// replayed in order in OnGameLoaded.
         /// </summary>
         private List<Collider> _initialEntrances;
@@ -219,7 +219,7 @@ namespace PRIBEVAN
                     {
                         // The count is taken before the loop, so commands that change the tracked
                         // set during the loop can shift indices.
-                        triggerCommand.Run( _gameObjects.GetValue( i, true ) );
+                        triggerCommand.Run( _gameObjects.GetValue( _gameObjects.Keys[i], true ) );
                     }
                     else
                     {
@@ -455,7 +455,7 @@ namespace PRIBEVAN
 
         protected virtual void OnTriggerEnter( Collider collider )
         {
-            if( !IsLoaded )
+            if( !IsGameLoaded )
             {
                 _initialEntrances.Add(collider);
                 return;
@@ -501,7 +501,7 @@ namespace PRIBEVAN
 
         protected virtual void OnTriggerExit( Collider collider )
         {
-            if( !IsLoaded )
+            if( !IsGameLoaded )
             {
                 _initialExits.Add(collider);
                 return;

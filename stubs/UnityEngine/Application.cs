@@ -67,7 +67,7 @@ namespace UnityEngine
             if (quitting != null) quitting();
         }
         public static void OpenURL(string url) { LastOpenedURL = url; }
-        public static bool CanStreamedLevelBeLoaded(string levelName) { return SceneManagement.SceneManager.GetSceneByName(levelName).buildIndex >= 0; }
+        public static bool CanStreamedLevelBeLoaded(string levelName) { return SceneManagement.SceneManager.IsInBuild(levelName); }
         public static bool CanStreamedLevelBeLoaded(int levelIndex) { return levelIndex >= 0 && levelIndex < SceneManagement.SceneManager.sceneCountInBuildSettings; }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)

@@ -92,6 +92,7 @@ namespace UnityEngine
                     if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
             if (componentType == typeof(RectTransform) && !(ownTransform is RectTransform)) return ReplaceTransform();
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            SerializationRules.FillNullSerializedFields(c);
             c.owner = this;
             components.Add(c);
             if (activeInHierarchy) UnityStandIn.ActivateComponent(c);
@@ -267,6 +268,7 @@ namespace UnityEngine
             {
                 if (c.destroyed || c is Transform) continue;
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                SerializationRules.FillNullSerializedFields(copy);
                 copy.owner = clone;
                 clone.components.Add(copy);
                 map[c] = copy;

@@ -30,6 +30,29 @@ namespace UnityEngine
                     if (IsSerialized(f) && seen.Add(t.Name + "." + f.Name)) yield return f;
         }
 
+        /// <summary>As Unity's serializer does for a new component: serialized fields of
+        /// serializable class types, lists and arrays that are null get an empty instance.</summary>
+        internal static void FillNullSerializedFields(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                if (f.GetValue(target) != null) continue;
+                Type t = f.FieldType;
+                object value = null;
+                if (t == typeof(string)) value = "";
+                else if (t.IsArray && t.GetArrayRank() == 1) value = Array.CreateInstance(t.GetElementType(), 0);
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(t);
+                else if (t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsSerializable && !t.IsGenericTypeDefinition
+                    && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    value = Activator.CreateInstance(t, true);
+                    FillNullSerializedFields(value, depth + 1);
+                }
+                if (value != null) f.SetValue(target, value);
+            }
+        }
+
         internal static void CopySerializedFields(object from, object to, Dictionary<Object, Object> map)
         {
             foreach (FieldInfo f in SerializedFields(from.GetType()))
@@ -142,6 +165,7 @@ namespace UnityEngine
         internal static ScriptableObject Create(Type type, string json)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            SerializationRules.FillNullSerializedFields(so);
             so.name = "";
             if (json != null) JsonUtility.FromJsonOverwrite(json, so);
             UnityStandIn.RegisterLoose(so);

@@ -13,10 +13,20 @@ namespace UnityEngine
     {
         Transform parentTransform;
         readonly List<Transform> children = new List<Transform>();
-        public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = Vector3.one;
+        Vector3 localPositionValue;
+        Quaternion localRotationValue = Quaternion.identity;
+        Vector3 localScaleValue = Vector3.one;
+        public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; MarkChanged(); } }
+        public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; MarkChanged(); } }
+        public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; MarkChanged(); } }
+        /// <summary>Set, as in Unity, whenever this transform or one above it moves, turns or scales.</summary>
         public bool hasChanged { get; set; }
+
+        void MarkChanged()
+        {
+            hasChanged = true;
+            foreach (Transform child in children) child.MarkChanged();
+        }
 
         internal IEnumerable<Transform> Children { get { return children; } }
         internal void CopyFrom(Transform other)

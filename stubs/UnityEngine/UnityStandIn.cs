@@ -37,7 +37,9 @@ namespace UnityEngine
         /// Application.dataPath and persistentDataPath at the given folders.</summary>
         public static void Reset(string dataPath, string persistentDataPath, params string[] buildScenes)
         {
-            foreach (GameObject go in gameObjects.Where(g => g.transform.parent == null).ToList()) go.DestroyNow();
+            // Objects made while the world is torn down (a singleton's Instance read in OnDisable) go too.
+            for (int pass = 0; pass < 10 && gameObjects.Any(g => !g.destroyed); pass++)
+                foreach (GameObject go in gameObjects.Where(g => !g.destroyed && g.transform.parent == null).ToList()) go.DestroyNow();
             gameObjects.Clear(); looseObjects.Clear(); coroutines.Clear(); destroyQueue.Clear();
             delayedDestroys.Clear(); invokes.Clear(); operations.Clear(); Exceptions.Clear();
             Application.dataPath = dataPath;
@@ -106,6 +108,8 @@ namespace UnityEngine
         public static void SendApplicationQuit() { Broadcast("OnApplicationQuit", null); }
         /// <summary>Physics is the host's: calls OnTriggerEnter / Stay / Exit (or any message) on the behaviours of one object.</summary>
         public static void SendTrigger(GameObject target, string message, Collider other) { foreach (Component c in target.LiveComponents.ToList()) if (c is MonoBehaviour && ((Behaviour)c).enabled) SendMessageTo(c, message, other); }
+        /// <summary>Physics is the host's: calls OnCollisionEnter / Stay / Exit on the behaviours of one object.</summary>
+        public static void SendCollision(GameObject target, string message, Collision collision) { foreach (Component c in target.LiveComponents.ToList()) if (c is MonoBehaviour && ((Behaviour)c).enabled) SendMessageTo(c, message, collision); }
 
         static void Broadcast(string message, object arg)
         {

@@ -159,7 +159,7 @@ namespace PRIBEVAN.Commands
         {
             get
             {
-                return GetType().Name;
+                return base.Name;
             }
             set
             {

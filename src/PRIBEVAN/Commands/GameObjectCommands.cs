@@ -164,14 +164,10 @@ namespace PRIBEVAN.Commands
 	}
 
 
-	/// <summary>
-	/// The constructor passes null to the base instead of the target, so Recycle gets whatever
-	/// gameObject the base holds.
-	/// </summary>
 	public class PoolGameObjectCommand : AbstractCommand
 	{
 		public PoolGameObjectCommand(GameObject target)
-			: base(null)
+			: base(target)
 		{
 		}
 
@@ -200,13 +196,10 @@ namespace PRIBEVAN.Commands
 	}
 
 
-	/// <summary>
-	/// The constructor passes null to the base instead of the target.
-	/// </summary>
 	public class DestroyGameObjectCommand : AbstractCommand
 	{
 		public DestroyGameObjectCommand(GameObject target)
-			: base(null)
+			: base(target)
 		{
 		}
 

@@ -44,7 +44,7 @@ namespace PRIBEVAN.Commands
                 {
                     // The fraction moves linearly from the start fraction to _value and is then
                     // mapped into the min-max range.
-                    _targetObject.intensity = Mathf.Lerp(_minMax.x, _minMax.y, (preValue / _minMax.y) + ((_value - (preValue / _minMax.y)) * ((totalTime - _time) / totalTime)));
+                    _targetObject.intensity = Mathf.Lerp(_minMax.x, _minMax.y, (preValue / _minMax.y) + ((_value - (preValue / _minMax.y)) * Mathf.Clamp01((totalTime - _time) / totalTime)));
                 }
                 else
                 {

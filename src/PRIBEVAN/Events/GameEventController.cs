@@ -293,9 +293,10 @@ namespace PRIBEVAN.Events
         {
             _timeSinceLastInterval += Time.deltaTime;
 
-            if (_timeSinceLastInterval < TriggerProcessTimeInterval)
+            if (_timeSinceLastInterval >= TriggerProcessTimeInterval)
             {
                 _timeSinceLastInterval = 0.0f;
+                ProcessEventTriggers();
             }
 
             ProcessDelayedEvents();

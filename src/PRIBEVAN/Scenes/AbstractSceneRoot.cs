@@ -242,22 +242,19 @@ namespace PRIBEVAN.Scenes
                 yield return null;
             }
             
-            // RunLoadScenes only starts coroutines, so completion is announced as soon as loading
-            // begins, before the dependent scenes have finished loading.
-            RunLoadScenes();
+            yield return RunLoadScenes();
             _onLoadComplete?.Invoke(_sceneName);
         }
 
-        protected virtual void RunLoadScenes()
+        protected virtual Coroutine RunLoadScenes()
         {
             // Without load behaviours the plain loader is used. Otherwise this root is passed in
             // as the ISceneLoadBehaviour, so its OnSceneLoad runs for each scene.
             if (!HasLoadBehaviours)
             {
-                StartCoroutine(SceneService.LoadScenes(Dependencies));
-                return;
+                return StartCoroutine(SceneService.LoadScenes(Dependencies));
             }
-            StartCoroutine(SceneService.LoadScenesBehaviour(Dependencies, this));
+            return StartCoroutine(SceneService.LoadScenesBehaviour(Dependencies, this));
         }
         
         /// <summary>

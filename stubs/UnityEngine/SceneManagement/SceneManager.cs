@@ -97,11 +97,21 @@ namespace UnityEngine.SceneManagement
         }
         public static Scene[] GetAllScenes() { return Loaded.Select(r => new Scene(r.handle)).ToArray(); }
         public static Scene GetSceneAt(int index) { return new Scene(Loaded.ElementAt(index).handle); }
+        /// <summary>Searches the loaded scenes, as Unity does, by name or by (partial) path.</summary>
         public static Scene GetSceneByName(string name)
         {
-            Record r = records.FirstOrDefault(x => x.handle != DontDestroyOnLoadScene && (x.name == name || "Assets/Scenes/" + x.name + ".unity" == name));
+            Record r = Loaded.FirstOrDefault(x => Matches(x, name));
             return new Scene(r == null ? 0 : r.handle);
         }
+
+        /// <summary>A scene is named by its name, its path (with or without .unity) or the end of its path.</summary>
+        static bool Matches(Record x, string name)
+        {
+            string path = "Assets/Scenes/" + x.name;
+            return x.name == name || path + ".unity" == name || path == name || path.EndsWith("/" + name);
+        }
+
+        internal static bool IsInBuild(string name) { return Resolve(name) != null; }
         public static Scene GetSceneByPath(string scenePath) { return GetSceneByName(System.IO.Path.GetFileNameWithoutExtension(scenePath)); }
         public static Scene GetSceneByBuildIndex(int buildIndex)
         {
@@ -109,7 +119,7 @@ namespace UnityEngine.SceneManagement
             return new Scene(r == null ? 0 : r.handle);
         }
 
-        static Record Resolve(string name) { return records.FirstOrDefault(x => x.buildIndex >= 0 && (x.name == name || "Assets/Scenes/" + x.name + ".unity" == name)); }
+        static Record Resolve(string name) { return records.FirstOrDefault(x => x.buildIndex >= 0 && Matches(x, name)); }
         static Record Resolve(int index) { return records.FirstOrDefault(x => x.buildIndex == index && index >= 0); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }

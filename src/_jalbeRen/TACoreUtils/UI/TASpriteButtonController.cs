@@ -51,6 +51,7 @@ namespace _jalbeRen.TACoreUtils.UI
 					m_buttonSpriteInfo[i].m_spriteGO.SetActive(false);
 				}
 			}
+			CheckButton();
 		}
 
 		/// <summary>
