@@ -102,9 +102,18 @@ public class AssetBundleTests
     }
 
     /// <summary>Starts the game and gives the modal service its canvas and its downloading and no-internet screens.</summary>
-    static AssetBundleService Start(string persistentPath = null)
+    static AssetBundleService Start(bool restart = false)
     {
-        World.Start(persistentPath);
+        if (!restart) World.Start();
+        else
+        {
+            // a restart over the same folder: the save system (which holds the prefs) loads before the game's scene
+            UnityStandIn.RunFrames(2);
+            World.Reset(World.PersistentPath);
+            Assert.True(UnityStandIn.RunUntil(_jalbeRen.TACoreUtils.FileUtils.TAFileUtils.Instance.IsLoaded, 100));
+            new GameObject("Start").AddComponent<GameStarter>();
+            Assert.True(UnityStandIn.RunUntil(() => ServiceManager.Instance.FinishedPulse, 2000));
+        }
         var modals = ModalService.Instance;
         Link(modals, "_spawnCanvas", new GameObject("ModalCanvas").transform);
         var downloading = new GameObject("Downloading");
@@ -146,7 +155,7 @@ public class AssetBundleTests
         Assert.True(service.HasAssetBundleCached("localisation_english"));
         Assert.False(service.IsUpdateAvailable(english));
 
-        service = Start(World.PersistentPath);
+        service = Start(restart: true);
         Assert.Null(service.GetBundle("localisation_english"));
         Run(service.LoadCachedBundle("localisation_english"));
         Assert.Equal(new[] { "GET " + Base + "Windows" }, server.Taken());

@@ -66,6 +66,24 @@ public class CoreServicesTests
     }
 
     [Fact]
+    public void J2_SingletonAndNameRegistersKeepTheFirstAndRefuseAnEmptyName()
+    {
+        World.Start();
+        var errors = CatchErrors();
+        var first = Add<Player>("P1");
+        Add<Player>("P2");
+        var box = Add<Crate>("A", "{\"_name\":\"Box\"}");
+        Add<Crate>("B", "{\"_name\":\"Box\"}");
+        var unnamed = Add<Crate>("C");
+        UnityStandIn.RunFrame();
+
+        Assert.Same(first, Game.Find<Player>());
+        Assert.Contains(errors, e => e.Contains("A Singleton is already registered"));
+        Assert.Same(box, Game.Find<Crate>("Box"));
+        Assert.False(Game.RegisterByName(unnamed));
+    }
+
+    [Fact]
     public void J3_PauseStopsTimeAndAudioAndResumeRestoresTheScaleItHad()
     {
         World.Start();
@@ -253,7 +271,10 @@ public class CoreServicesTests
         image.gameObject.SetActive(false);
         var bar = image.gameObject.AddComponent<ProgressBar>();
         image.gameObject.SetActive(true);
-        var view = Add<LoadingBarView>("View", null, v => Link(v, "_progressBar", bar));
+        var text = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
+        text.text = "Loading";
+        var panel = Add<LoadingPanel>("Panel", null, p => Link(p, "_textUI", text));
+        var view = Add<LoadingBarView>("View", null, v => { Link(v, "_progressBar", bar); Link(v, "_panel", panel); });
         UnityStandIn.RunFrame();
 
         Assert.True(LoadingService.Start(new[] { new LoadTask("Rules", 1), new LoadTask("Scenes", 3) }, view));
@@ -262,10 +283,12 @@ public class CoreServicesTests
         LoadingService.Complete("Rules");
         UnityStandIn.RunSeconds(0.3f);
         Assert.Equal(0.25f, image.fillAmount);
+        Assert.True(panel.TargetState);
+        Assert.Equal("Loading...", text.text);
         LoadingService.Complete("Scenes");
         Assert.True(UnityStandIn.RunUntil(() => !LoadingService.Instance.IsRunning, 300));
         Assert.Equal(1f, image.fillAmount);
-        Assert.False(bar.TargetState);
+        Assert.False(bar.TargetState || panel.TargetState);
         Assert.False(LoadingService.Instance.HasSequence);
     }
 

@@ -754,7 +754,7 @@ namespace PRIBEVAN
         private static void CleanNamedCache()
         {
             var keysToRemove = new List<Type>();
-            foreach (var keyValuePair in _nameCache)
+            foreach (var keyValuePair in NamedCache)
             {
                 if(keyValuePair.Value.NonNullableUnityObjectCount == 0)
                 {

@@ -159,7 +159,7 @@ namespace PRIBEVAN.Commands
         {
             get
             {
-                return base.Name;
+                return GetType().Name;
             }
             set
             {

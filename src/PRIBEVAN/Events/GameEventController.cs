@@ -336,9 +336,10 @@ namespace PRIBEVAN.Events
                     int invokerID = _delayedEvents[i].InvokerID;
                     ManagedBehaviour managedBehaviour = Game.Instance.FindByInstanceID<ManagedBehaviour>(invokerID);
 
-                    // If the invoker can no longer be found, the event is dropped without firing,
-                    // but it is still removed from the queue.
-                    if (managedBehaviour != null)
+                    // An event that needs no invoker (ID -1) fires without one. If a required
+                    // invoker can no longer be found, the event is dropped without firing, but it
+                    // is still removed from the queue.
+                    if (managedBehaviour != null || invokerID == -1)
                     {
                         GameEvent gameEvent = GameRules<FrameworkRules>.Get<IGameEvent>(_delayedEvents[i].Name) as GameEvent;
                         // Goes through FireEventInternal directly, so the event's own Delay is not
