@@ -28,7 +28,6 @@ public class CoreServicesTests
     {
         var go = new GameObject(name);
         go.SetActive(false);
-        go.AddComponent<BoxCollider>();
         var c = go.AddComponent<T>();
         if (json != null) JsonUtility.FromJsonOverwrite(json, c);
         if (before != null) before(c);
@@ -40,7 +39,7 @@ public class CoreServicesTests
     public void J2_RegisteredObjectsAreFoundByTypeNameCategoryIdAndPredicate()
     {
         World.Start();
-        var area = Add<AreaTrigger>("HallObject", "{\"_name\":\"Hall\"}", a => a.Setup());
+        var area = Add<AreaTrigger>("HallObject", "{\"_name\":\"Hall\"}", a => { a.gameObject.AddComponent<BoxCollider>(); a.Setup(); });
         var crate = Add<Crate>("Crate", "{\"_name\":\"Box\",\"_category\":\"Props\"}");
         var player = Add<Player>("Player");
         var ui = Add<GameCamera>("UI", "{\"_type\":\"UI\"}");
@@ -290,6 +289,40 @@ public class CoreServicesTests
         Assert.Equal(1f, image.fillAmount);
         Assert.False(bar.TargetState || panel.TargetState);
         Assert.False(LoadingService.Instance.HasSequence);
+        Assert.Empty(UnityStandIn.Exceptions);
+    }
+
+    [Fact]
+    public void J7_LoadingBarTakesItsTierFromTheFillAndRefusesValuesOutsideZeroToOne()
+    {
+        World.Start();
+        var errors = CatchErrors();
+        var meter = new GameObject("Max").AddComponent<UnityEngine.UI.Image>();
+        var colors = new[] { Color.red, Color.yellow, Color.green, Color.blue };
+        var bar = Add<LoadingBar>("Bar", null, b =>
+        {
+            b.gameObject.AddComponent<UnityEngine.UI.Image>();
+            b._meterMaxImages = new Sprite[4];
+            b._meterColors = colors;
+            Link(b, "_meterMax", meter);
+        });
+        var fill = bar.GetComponent<UnityEngine.UI.Image>();
+        bool filled = false;
+        bar.OnFilled = () => filled = true;
+        bar.Enable();
+        bar.SetProgress(0.6f);
+        UnityStandIn.RunFrame();
+        Assert.Equal(0.6f, fill.fillAmount);
+        Assert.Equal(Color.green, fill.color);
+
+        bar.SetProgress(1.5f);
+        Assert.Equal(0.6f, bar.GetProgress());
+        Assert.Contains(errors, e => e.Contains("between 0 and 1, but got: 1.5"));
+        bar.SetProgress(1f);
+        UnityStandIn.RunFrame();
+        Assert.True(filled);
+        Assert.Equal(Color.blue, fill.color);
+        Assert.Empty(UnityStandIn.Exceptions);
     }
 
     [Fact]

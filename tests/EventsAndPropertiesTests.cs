@@ -367,6 +367,17 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
+    public void J16_ADelayedEventThatNeedsNoInvokerFiresAfterItsDelay()
+    {
+        Start();
+        GameEventService.Fire("C_Timed", null);
+        UnityStandIn.RunSeconds(0.4f);
+        Assert.Equal(0, Prop<int>("C_Score"));
+        UnityStandIn.RunSeconds(0.2f);
+        Assert.Equal(10, Prop<int>("C_Score"));
+    }
+
+    [Fact]
     public void J16_FireAsapQueuesUntilTheEventCanFireAndTypeTriggersFireOneShotsWhenTheirConditionPasses()
     {
         Start();

@@ -48,6 +48,7 @@ namespace PRIBEVAN
 
         protected override void OnAwake()
         {
+            base.OnAwake();
             if (_fillImage == null)
             {
                 _fillImage = gameObject.GetComponent<Image>();

@@ -86,14 +86,13 @@ namespace PRIBEVAN.Commands
         }
 
         /// <summary>
-        /// GetComponentInParent also searches this object, so a handler on the same object can be
-        /// found.
+        /// The search starts above this object, since this handler is an IGoalCommandHandler itself.
         /// </summary>
         protected override void OnAwake()
         {
             base.OnAwake();
 
-            _parentGoalHandler = GetComponentInParent<IGoalCommandHandler>();
+            _parentGoalHandler = transform.parent != null ? transform.parent.GetComponentInParent<IGoalCommandHandler>() : null;
         }
 
         protected override void OnStart()
@@ -159,7 +158,7 @@ namespace PRIBEVAN.Commands
         {
             get
             {
-                return GetType().Name;
+                return base.Name;
             }
             set
             {

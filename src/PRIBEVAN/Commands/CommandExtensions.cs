@@ -11,8 +11,8 @@ namespace PRIBEVAN.Commands
         }
 
         /// <summary>
-        /// Dispatches GoalCompleted with the goal's Name to the parent handler, whose dispatch mode
-        /// and targetting settings decide who receives it.
+        /// Dispatches GoalCompleted with the goal's Name from the goal to the parent handler, whose
+        /// dispatch mode and targetting settings decide who receives it.
         /// </summary>
         public static void Complete(this IGoal goal, IGoalCommandHandler parent)
         {
@@ -30,7 +30,7 @@ namespace PRIBEVAN.Commands
                 return;
             }
 
-            parentComponent.DispatchTargetted<PRIBEVAN.Events.GoalCompleted>(parent.ChildDispatchMode, parent.ChildDispatchTargetting, goal.Name);
+            (goal as Component ?? parentComponent).DispatchTargetted<PRIBEVAN.Events.GoalCompleted>(parent.ChildDispatchMode, parent.ChildDispatchTargetting, goal.Name);
         }
     }
 }
