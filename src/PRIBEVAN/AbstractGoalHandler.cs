@@ -145,10 +145,16 @@ namespace PRIBEVAN
 
                 if(current is IGoal)
                 {
-                    break;
+                    return;
                 }
 
                 OnCompleted(current);
+
+                // In parallel every command is invoked on its own, so the chain stops here.
+                if(_executionMode == Execute.InParallel)
+                {
+                    break;
+                }
             }
 
             if(Command.Count == 0)

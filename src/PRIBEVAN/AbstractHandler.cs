@@ -93,7 +93,7 @@ namespace PRIBEVAN
 
             // Commands run in list order, each one independently; a null entry is logged and
             // skipped rather than stopping the rest.
-            foreach (var command in Commands)
+            foreach (var command in new List<CommandBehaviour>(Commands))
             {
                 InvokeCommand(command, null);
             }
@@ -106,7 +106,7 @@ namespace PRIBEVAN
                 return;
             }
 
-            foreach (var command in Commands)
+            foreach (var command in new List<CommandBehaviour>(Commands))
             {
                 InvokeCommand(command, gameObject);
             }
