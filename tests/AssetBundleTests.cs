@@ -130,9 +130,9 @@ public class AssetBundleTests
         else
         {
             // the save system, which holds the prefs, has loaded before the game's first scene wakes
-            Assert.True(UnityStandIn.RunUntil(TAFileUtils.Instance.SaveController.AllSavesFinished, 100));
+            Assert.True(RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
             World.Reset(World.PersistentPath);
-            Assert.True(UnityStandIn.RunUntil(TAFileUtils.Instance.IsLoaded, 100), string.Join("\n", UnityStandIn.Exceptions));
+            Assert.True(RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
             new GameObject("Start").AddComponent<GameStarter>();
             Assert.True(UnityStandIn.RunUntil(() => ServiceManager.Instance.FinishedPulse, 2000));
         }
@@ -157,6 +157,13 @@ public class AssetBundleTests
     }
 
     static string ShownText() => canvas.GetChild(canvas.childCount - 1).GetComponentInChildren<TextMeshProUGUI>().text;
+
+    /// <summary>Runs frames, giving the save system's file tasks real time, until the condition holds.</summary>
+    static bool RunWhileFilesWork(Func<bool> condition)
+    {
+        for (int i = 0; i < 500 && !condition(); i++) { Thread.Sleep(2); UnityStandIn.RunFrame(); }
+        return condition();
+    }
 
     /// <summary>Starts the routine on the bundle service; the answer tells whether it has ended.</summary>
     static Func<bool> Begin(IEnumerator routine)
