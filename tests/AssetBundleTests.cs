@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -62,9 +61,9 @@ public class AssetBundleTests
             catch (Exception) { }
         }
 
-        /// <summary>Writes a bundle: a zip of (entry name, text) at the given URL path.</summary>
         public long Size(string path) => new FileInfo(folder + path).Length;
 
+        /// <summary>Writes a bundle: a zip of (entry name, text) at the given URL path.</summary>
         public void Put(string path, params (string name, string text)[] entries)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(folder + path));
@@ -84,9 +83,9 @@ public class AssetBundleTests
         {
             Open.Set();
             listener.Close();
+            Directory.Delete(folder, true);
             UnityWebRequest.StandInHosts.Clear();
             AssetBundleUtilities.SetFallbackUrl("Undefined"); // as before remote settings came
-
         }
     }
 
@@ -130,9 +129,9 @@ public class AssetBundleTests
         else
         {
             // the save system, which holds the prefs, has loaded before the game's first scene wakes
-            Assert.True(RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
+            Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
             World.Reset(World.PersistentPath);
-            Assert.True(RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
+            Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
             new GameObject("Start").AddComponent<GameStarter>();
             Assert.True(UnityStandIn.RunUntil(() => ServiceManager.Instance.FinishedPulse, 2000));
         }
@@ -157,13 +156,6 @@ public class AssetBundleTests
     }
 
     static string ShownText() => canvas.GetChild(canvas.childCount - 1).GetComponentInChildren<TextMeshProUGUI>().text;
-
-    /// <summary>Runs frames, giving the save system's file tasks real time, until the condition holds.</summary>
-    static bool RunWhileFilesWork(Func<bool> condition)
-    {
-        for (int i = 0; i < 500 && !condition(); i++) { Thread.Sleep(2); UnityStandIn.RunFrame(); }
-        return condition();
-    }
 
     /// <summary>Starts the routine on the bundle service; the answer tells whether it has ended.</summary>
     static Func<bool> Begin(IEnumerator routine)
@@ -215,7 +207,9 @@ public class AssetBundleTests
         var service = Start();
         Run(service.DownloadBundle("localisation_english"));
         server.Taken();
+        var loaded = service.GetBundle("localisation_english");
         Run(service.DownloadBundle("localisation_english"));
+        Assert.Same(loaded, service.GetBundle("localisation_english"));
         Assert.Empty(server.Taken());
 
         server.Manifest(H2);

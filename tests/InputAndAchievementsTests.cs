@@ -40,7 +40,7 @@ public class InputAndAchievementsTests
     static (TAStatsManagerBase stats, TAAchievementsManager achievements) StartAchievements(bool steamRunning, uint goal = 3, string persistentPath = null)
     {
         World.Start(persistentPath);
-        Assert.True(UnityStandIn.RunUntil(() => TAFileUtils.Instance.IsLoaded(), 100));
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
         SteamManager.StandInSetInitialized(steamRunning);
         new GameObject("SteamManager").AddComponent<SteamManager>();
         SteamUserStats.StandInDefineAchievements(Enum.GetNames(typeof(Achievements)));
@@ -133,7 +133,7 @@ public class InputAndAchievementsTests
         var (stats, _) = StartAchievements(true);
         stats.UpdateStat(Achievements.Solve, 3);
         TAFileUtils.Instance.Save();
-        Assert.True(UnityStandIn.RunUntil(() => TAFileUtils.Instance.SaveController.AllSavesFinished(), 100));
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
 
         StartAchievements(true, persistentPath: World.PersistentPath);
 

@@ -66,9 +66,9 @@ public class LocalisationTests
         Assert.Equal("खेिलए", LocalisationService.GetText("Menu_Play")); // the short i drawn before its consonant
         Assert.Equal("िस्थित", LocalisationService.GetText("Menu_Quit"));
 
-        UnityStandIn.RunFrames(2); // the save file is written
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished)); // the save file is written
         World.Start(World.PersistentPath);
-        Assert.True(UnityStandIn.RunUntil(TAFileUtils.Instance.IsLoaded, 100));
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
         Assert.Equal("Hindi", LocalisationService.GetLanguage());
         World.Start();
         Assert.Equal("English", LocalisationService.GetLanguage());

@@ -22,14 +22,14 @@ public class SavesTests
         World.Start(path);
         SaveManifest.RefreshCache(); // a new process holds no cached manifest
         var files = TAFileUtils.Instance;
-        Assert.True(UnityStandIn.RunUntil(files.IsLoaded, 100));
+        Assert.True(World.RunWhileFilesWork(files.IsLoaded));
         return files;
     }
 
     static TAFileUtils SaveAndRestart(TAFileUtils files)
     {
         files.Save();
-        UnityStandIn.RunFrames(2);
+        Assert.True(World.RunWhileFilesWork(files.SaveController.AllSavesFinished));
         return Start(World.PersistentPath);
     }
 

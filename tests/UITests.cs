@@ -248,7 +248,7 @@ public class UITests
         Link(manager, "m_ResolutionText", new GameObject("ResolutionText").AddComponent<TextMeshProUGUI>());
         Link(manager, "m_RefreshText", new GameObject("RefreshText").AddComponent<TextMeshProUGUI>());
         go.SetActive(true);
-        Assert.True(UnityStandIn.RunUntil(() => TAFileUtils.Instance.IsLoaded(), 200));
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
         UnityStandIn.RunFrame();
         return manager;
     }
@@ -279,7 +279,7 @@ public class UITests
         manager.ClosePanel();
         Assert.Equal("1280 x 720 @ 144Hz", Screen.currentResolution.ToString());
         TAFileUtils.Instance.Save();
-        UnityStandIn.RunFrames(5);
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
 
         World.Start(World.PersistentPath);
         ResolutionPanel();
@@ -299,7 +299,7 @@ public class UITests
         Assert.True(Field(manager, "m_WindowedText").activeSelf);
         Assert.False(Field(manager, "m_FullScreenText").activeSelf);
         TAFileUtils.Instance.Save();
-        UnityStandIn.RunFrames(5);
+        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
 
         World.Start(World.PersistentPath);
         ResolutionPanel();

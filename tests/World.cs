@@ -32,6 +32,17 @@ public static class World
         return starter;
     }
 
+    /// <summary>Runs frames, giving the save file's tasks real time, until the condition holds.</summary>
+    public static bool RunWhileFilesWork(Func<bool> condition)
+    {
+        for (int i = 0; i < 2000 && !condition(); i++)
+        {
+            System.Threading.Thread.Sleep(1);
+            UnityStandIn.RunFrame();
+        }
+        return condition();
+    }
+
     static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string sourceFile = null)
     {
         string dir = AppContext.BaseDirectory;
