@@ -21,8 +21,6 @@ namespace Fabric
         internal float fadeElapsed, fadeDuration, fadeStartVolume;
         internal float volume = 1f;
 
-        /// <summary>Stand-in: the volume the fade has reached (1 when not fading).</summary>
-        public float StandInVolume { get { return volume; } }
         public bool StandInFadingIn { get { return fade == Fade.In; } }
         public bool StandInFadingOut { get { return fade == Fade.Out; } }
     }

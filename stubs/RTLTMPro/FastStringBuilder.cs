@@ -10,10 +10,7 @@ namespace RTLTMPro
 
         public FastStringBuilder(int capacity) { chars = new List<char>(capacity); }
 
-        public int Length { get { return chars.Count; } }
-
         public void Append(char ch) { chars.Add(ch); }
-        public void Append(string text) { if (text != null) chars.AddRange(text); }
         public void Clear() { chars.Clear(); }
         public void Reverse() { chars.Reverse(); }
         public override string ToString() { return new string(chars.ToArray()); }

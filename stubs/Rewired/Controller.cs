@@ -32,8 +32,6 @@ namespace Rewired
         public void StandInSetButton(int index, bool down) { buttons[index] = down; Touch(); }
         /// <summary>Stand-in: moves the axis with the given element index.</summary>
         public void StandInSetAxis(int index, float value) { axes[index] = value; Touch(); }
-        /// <summary>Stand-in: marks this controller as the most recently used one.</summary>
-        public void StandInTouch() { Touch(); }
 
         void Touch() { lastActivity = ++activityCounter; }
     }

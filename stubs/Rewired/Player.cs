@@ -204,15 +204,6 @@ namespace Rewired
                     return null;
                 }
 
-                /// <summary>Stand-in: whether the player has a map of that category for the controller, and whether it is enabled.</summary>
-                public bool StandInHasMap(Controller controller, string categoryName, out bool enabled, out string layoutName)
-                {
-                    ControllerMap m = mapList.FirstOrDefault(x => x.controllerType == controller.type && x.controllerId == controller.id && x.categoryName == categoryName);
-                    enabled = m != null && m.enabled;
-                    layoutName = m == null ? null : m.layoutName;
-                    return m != null;
-                }
-
                 class ControllerMap
                 {
                     public ControllerType controllerType;

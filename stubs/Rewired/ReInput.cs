@@ -68,14 +68,6 @@ namespace Rewired
             return joystick;
         }
 
-        /// <summary>Disconnects a joystick: it leaves the list and its player.</summary>
-        public static void StandInRemoveJoystick(Joystick joystick)
-        {
-            joystick.isConnected = false;
-            joystickList.Remove(joystick);
-            foreach (Player p in playerList) p.controllers.RemoveController(joystick);
-        }
-
         /// <summary>Adds an action to the action list (or returns the one of that name).</summary>
         public static InputAction StandInDefineAction(string name)
         {
@@ -98,8 +90,6 @@ namespace Rewired
                 foreach (Controller c in p.controllers.Owned().Where(x => x.type == controllerType))
                     p.controllers.maps.Load(c.type, c.id, template, true);
         }
-
-        internal static InputAction FindAction(int id) { return actionList.FirstOrDefault(a => a.id == id); }
 
         internal class MapTemplate
         {

@@ -14,9 +14,6 @@ namespace SimpleJSON
 
         internal JSONNode(JToken token) { this.token = token ?? JValue.CreateNull(); }
 
-        /// <summary>The Newtonsoft token this node stands for.</summary>
-        public JToken Token { get { return token; } }
-
         internal static JSONNode Wrap(JToken token)
         {
             if (token == null) return null;
@@ -68,8 +65,6 @@ namespace SimpleJSON
             }
         }
 
-        public bool IsNull { get { return token.Type == JTokenType.Null; } }
-
         /// <summary>A string as it is; a number or bool as JSON writes it; "null" for null; "" for an object or array.</summary>
         public string Value
         {
@@ -96,7 +91,6 @@ namespace SimpleJSON
             }
         }
         public int AsInt { get { return (int)AsDouble; } }
-        public float AsFloat { get { return (float)AsDouble; } }
         public bool AsBool
         {
             get
@@ -105,13 +99,9 @@ namespace SimpleJSON
                 return bool.TryParse(Value, out v) ? v : !string.IsNullOrEmpty(Value);
             }
         }
-        public JSONArray AsArray { get { return this as JSONArray; } }
-        public JSONObject AsObject { get { return this as JSONObject; } }
 
         /// <summary>Compact JSON text.</summary>
         public override string ToString() { return token.ToString(Formatting.None); }
-
-        public static implicit operator string(JSONNode d) { return d == null ? null : d.Value; }
     }
 
     public class JSONArray : JSONNode

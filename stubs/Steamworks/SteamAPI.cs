@@ -14,12 +14,7 @@ namespace Steamworks
     {
         static readonly List<Action> queue = new List<Action>();
 
-        static SteamAPI() { UnityStandIn.WorldReset += () => { IsRunning = false; queue.Clear(); }; }
-
-        public static bool IsRunning { get; private set; }
-
-        public static bool Init() { IsRunning = true; return true; }
-        public static void Shutdown() { IsRunning = false; queue.Clear(); }
+        static SteamAPI() { UnityStandIn.WorldReset += () => { queue.Clear(); }; }
 
         /// <summary>Raises the queued callbacks, in the order they were queued, to every registered Callback of their type.</summary>
         public static void RunCallbacks()
@@ -45,7 +40,7 @@ namespace Steamworks
         }
     }
 
-    public sealed class Callback<T> : IDisposable where T : struct
+    public sealed class Callback<T> where T : struct
     {
         public delegate void DispatchDelegate(T param);
 
@@ -61,21 +56,15 @@ namespace Steamworks
         }
 
         internal void Dispatch(T result) { if (func != null) func(result); }
-        public void Unregister() { CallbackRegistry<T>.registered.Remove(this); }
-        public void Dispose() { Unregister(); }
     }
 
     public struct AppId_t : IEquatable<AppId_t>
     {
         public uint m_AppId;
         public AppId_t(uint value) { m_AppId = value; }
-        public static explicit operator AppId_t(uint value) { return new AppId_t(value); }
-        public static explicit operator uint(AppId_t that) { return that.m_AppId; }
         public bool Equals(AppId_t other) { return m_AppId == other.m_AppId; }
         public override bool Equals(object other) { return other is AppId_t && Equals((AppId_t)other); }
         public override int GetHashCode() { return m_AppId.GetHashCode(); }
-        public static bool operator ==(AppId_t a, AppId_t b) { return a.m_AppId == b.m_AppId; }
-        public static bool operator !=(AppId_t a, AppId_t b) { return a.m_AppId != b.m_AppId; }
         public override string ToString() { return m_AppId.ToString(); }
     }
 
@@ -83,16 +72,11 @@ namespace Steamworks
     public struct CGameID : IEquatable<CGameID>
     {
         public ulong m_GameID;
-        public CGameID(ulong gameId) { m_GameID = gameId; }
         public CGameID(AppId_t appId) { m_GameID = appId.m_AppId & 0xFFFFFFUL; }
-        public AppId_t AppID() { return new AppId_t((uint)(m_GameID & 0xFFFFFFUL)); }
-        public static explicit operator CGameID(ulong value) { return new CGameID(value); }
         public static explicit operator ulong(CGameID that) { return that.m_GameID; }
         public bool Equals(CGameID other) { return m_GameID == other.m_GameID; }
         public override bool Equals(object other) { return other is CGameID && Equals((CGameID)other); }
         public override int GetHashCode() { return m_GameID.GetHashCode(); }
-        public static bool operator ==(CGameID a, CGameID b) { return a.m_GameID == b.m_GameID; }
-        public static bool operator !=(CGameID a, CGameID b) { return a.m_GameID != b.m_GameID; }
         public override string ToString() { return m_GameID.ToString(); }
     }
 
@@ -100,12 +84,9 @@ namespace Steamworks
     {
         public ulong m_SteamID;
         public CSteamID(ulong steamId) { m_SteamID = steamId; }
-        public static explicit operator ulong(CSteamID that) { return that.m_SteamID; }
         public bool Equals(CSteamID other) { return m_SteamID == other.m_SteamID; }
         public override bool Equals(object other) { return other is CSteamID && Equals((CSteamID)other); }
         public override int GetHashCode() { return m_SteamID.GetHashCode(); }
-        public static bool operator ==(CSteamID a, CSteamID b) { return a.m_SteamID == b.m_SteamID; }
-        public static bool operator !=(CSteamID a, CSteamID b) { return a.m_SteamID != b.m_SteamID; }
         public override string ToString() { return m_SteamID.ToString(); }
     }
 
@@ -113,7 +94,6 @@ namespace Steamworks
     {
         public ulong m_nGameID;
         public EResult m_eResult;
-        public CSteamID m_steamIDUser;
     }
 
     public struct UserStatsStored_t
@@ -125,7 +105,6 @@ namespace Steamworks
     public struct UserAchievementStored_t
     {
         public ulong m_nGameID;
-        public bool m_bGroupAchievement;
         public string m_rgchAchievementName;
         public uint m_nCurProgress;
         public uint m_nMaxProgress;

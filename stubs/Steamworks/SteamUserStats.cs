@@ -1,7 +1,7 @@
 // Stand-in for Steamworks.NET's SteamUserStats (the Steam client is not available here): the
 // user's stats and achievements kept in memory. RequestCurrentStats and StoreStats queue their
 // callbacks, raised by SteamAPI.RunCallbacks. Names are free until the host defines the app's
-// list (StandInDefineAchievements / StandInDefineStat); after that unknown names are refused, as
+// list (StandInDefineAchievements); after that unknown names are refused, as
 // Steam refuses names the app does not have. Cleared on UnityStandIn.Reset.
 using System.Collections.Generic;
 using UnityEngine;
@@ -11,7 +11,7 @@ namespace Steamworks
     public static class SteamUserStats
     {
         class Achievement { public bool achieved; public bool storedAchieved; }
-        class Stat { public bool isFloat; public int intValue; public float floatValue; }
+        class Stat { public bool isFloat; public int intValue; }
 
         static readonly List<string> achievementOrder = new List<string>();
         static readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
@@ -33,11 +33,6 @@ namespace Steamworks
             achievementsDefined = true;
             foreach (string n in apiNames) AddAchievement(n);
         }
-
-        /// <summary>Stand-in: an int stat the app has; other stat names are refused once one is defined.</summary>
-        public static void StandInDefineStat(string name, int initial) { statsDefined = true; stats[name] = new Stat { intValue = initial }; }
-        /// <summary>Stand-in: a float stat the app has.</summary>
-        public static void StandInDefineStat(string name, float initial) { statsDefined = true; stats[name] = new Stat { isFloat = true, floatValue = initial }; }
 
         /// <summary>Stand-in: whether the achievement is unlocked in what was last stored to Steam.</summary>
         public static bool StandInIsStored(string name) { Achievement a; return achievements.TryGetValue(name, out a) && a.storedAchieved; }
@@ -75,7 +70,7 @@ namespace Steamworks
 
         public static bool RequestCurrentStats()
         {
-            SteamAPI.Queue(new UserStatsReceived_t { m_nGameID = GameId(), m_eResult = EResult.k_EResultOK, m_steamIDUser = SteamUser.GetSteamID() });
+            SteamAPI.Queue(new UserStatsReceived_t { m_nGameID = GameId(), m_eResult = EResult.k_EResultOK });
             return true;
         }
 
@@ -126,25 +121,10 @@ namespace Steamworks
             return true;
         }
 
-        public static bool SetStat(string pchName, float fData)
-        {
-            Stat s = FindStat(pchName, true, true);
-            if (s == null) return false;
-            s.floatValue = fData;
-            return true;
-        }
-
         public static bool GetStat(string pchName, out int pData)
         {
             Stat s = FindStat(pchName, false, false);
             pData = s == null ? 0 : s.intValue;
-            return s != null;
-        }
-
-        public static bool GetStat(string pchName, out float pData)
-        {
-            Stat s = FindStat(pchName, true, false);
-            pData = s == null ? 0f : s.floatValue;
             return s != null;
         }
     }

@@ -16,14 +16,7 @@ namespace UnityEngine
     {
         public string name;
         public AnimatorControllerParameterType type;
-        public float defaultFloat;
-        public int defaultInt;
-        public bool defaultBool;
         public int nameHash { get { return Animator.StringToHash(name); } }
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
     }
 
     /// <summary>What a layer of an Animator is playing. The host builds one with the stand-in constructor.</summary>
@@ -32,17 +25,11 @@ namespace UnityEngine
         readonly string stateName;
         readonly int fullPath;
         readonly int shortName;
-        readonly int tag;
         float normalized;
-        readonly float stateLength;
-        readonly float stateSpeed;
-        readonly float multiplier;
-        readonly bool looping;
 
         /// <summary>Stand-in only. A name with a dot is a full path ("Base Layer.Idle"); a plain name
         /// gets the layer name in front for the full path hash.</summary>
-        public AnimatorStateInfo(string name, float normalizedTime = 0f, float length = 1f, string tag = null,
-            bool loop = false, float speed = 1f, string layerName = "Base Layer")
+        public AnimatorStateInfo(string name, float normalizedTime = 0f, string layerName = "Base Layer")
         {
             name = name ?? "";
             int dot = name.LastIndexOf('.');
@@ -51,12 +38,7 @@ namespace UnityEngine
             stateName = fullPart;
             fullPath = Animator.StringToHash(fullPart);
             shortName = Animator.StringToHash(shortPart);
-            this.tag = Animator.StringToHash(tag ?? "");
             normalized = normalizedTime;
-            stateLength = length;
-            stateSpeed = speed;
-            multiplier = 1f;
-            looping = loop;
         }
 
         internal AnimatorStateInfo WithTime(float normalizedTime)
@@ -71,16 +53,9 @@ namespace UnityEngine
             int hash = Animator.StringToHash(name);
             return hash == fullPath || hash == shortName;
         }
-        public bool IsTag(string tag) { return Animator.StringToHash(tag) == this.tag; }
         public int fullPathHash { get { return fullPath; } }
         public int shortNameHash { get { return shortName; } }
-        public int nameHash { get { return fullPath; } }
-        public int tagHash { get { return tag; } }
         public float normalizedTime { get { return normalized; } }
-        public float length { get { return stateLength; } }
-        public float speed { get { return stateSpeed; } }
-        public float speedMultiplier { get { return multiplier; } }
-        public bool loop { get { return looping; } }
         public override string ToString() { return stateName ?? "(no state)"; }
     }
 
@@ -94,7 +69,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         class Parameter { public AnimatorControllerParameter declared; public float f; public int i; public bool b; }
-        class Layer { public bool hasState; public AnimatorStateInfo current; public bool inTransition; public AnimatorStateInfo next; }
+        class Layer { public bool hasState; public AnimatorStateInfo current; }
         class AttachedBehaviour { public StateMachineBehaviour behaviour; public int layer; public string state; }
 
         readonly List<Parameter> parameterList = new List<Parameter>();
@@ -103,12 +78,7 @@ namespace UnityEngine
         readonly List<AttachedBehaviour> behaviours = new List<AttachedBehaviour>();
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public bool applyRootMotion { get; set; }
-        public int layerCount { get { return layers.Count == 0 ? 1 : layers.Keys.Max() + 1; } }
-        public int parameterCount { get { return parameterList.Count; } }
         public AnimatorControllerParameter[] parameters { get { return parameterList.Select(p => p.declared).ToArray(); } }
-        public AnimatorControllerParameter GetParameter(int index) { return parameterList[index].declared; }
 
         /// <summary>A stable hash of the name (CRC-32 of its UTF-8 bytes), the same every run.</summary>
         public static int StringToHash(string name)
@@ -146,20 +116,6 @@ namespace UnityEngine
         /// OnStateUpdate. Ends any transition the layer was in.</summary>
         public void SetStateInfo(int layer, AnimatorStateInfo info) { ChangeState(layer, info, true); }
 
-        /// <summary>Stand-in only: puts a layer in a transition towards the given state
-        /// (IsInTransition and GetNextAnimatorStateInfo answer from it until SetStateInfo).</summary>
-        public void SetNextStateInfo(int layer, AnimatorStateInfo info)
-        {
-            Layer l = GetLayer(layer);
-            l.inTransition = true;
-            l.next = info;
-            knownStates[info.fullPathHash] = info;
-            knownStates[info.shortNameHash] = info;
-        }
-
-        /// <summary>Stand-in only: the last state Play or CrossFade asked for (its hash), or 0.</summary>
-        public int LastPlayedHash { get; private set; }
-
         // ---- parameters ----
 
         Parameter Find(int hash) { return parameterList.FirstOrDefault(p => p.declared.nameHash == hash); }
@@ -181,31 +137,22 @@ namespace UnityEngine
         }
 
         public void SetBool(string name, bool value) { SetBool(StringToHash(name), name, value); }
-        public void SetBool(int id, bool value) { SetBool(id, null, value); }
         void SetBool(int id, string name, bool value) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Bool); if (p != null) p.b = value; }
         public bool GetBool(string name) { return GetBool(StringToHash(name), name); }
-        public bool GetBool(int id) { return GetBool(id, null); }
         bool GetBool(int id, string name) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Bool, AnimatorControllerParameterType.Trigger); return p != null && p.b; }
 
         public void SetInteger(string name, int value) { SetInteger(StringToHash(name), name, value); }
-        public void SetInteger(int id, int value) { SetInteger(id, null, value); }
         void SetInteger(int id, string name, int value) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Int); if (p != null) p.i = value; }
         public int GetInteger(string name) { return GetInteger(StringToHash(name), name); }
-        public int GetInteger(int id) { return GetInteger(id, null); }
         int GetInteger(int id, string name) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Int); return p == null ? 0 : p.i; }
 
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), name, value); }
-        public void SetFloat(int id, float value) { SetFloat(id, null, value); }
         void SetFloat(int id, string name, float value) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Float); if (p != null) p.f = value; }
         public float GetFloat(string name) { return GetFloat(StringToHash(name), name); }
-        public float GetFloat(int id) { return GetFloat(id, null); }
         float GetFloat(int id, string name) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Float); return p == null ? 0f : p.f; }
 
         /// <summary>A trigger stays set until ResetTrigger (there are no transitions here to use it up).</summary>
         public void SetTrigger(string name) { SetTrigger(StringToHash(name), name, true); }
-        public void SetTrigger(int id) { SetTrigger(id, null, true); }
-        public void ResetTrigger(string name) { SetTrigger(StringToHash(name), name, false); }
-        public void ResetTrigger(int id) { SetTrigger(id, null, false); }
         void SetTrigger(int id, string name, bool value) { Parameter p = Lookup(id, name, AnimatorControllerParameterType.Trigger); if (p != null) p.b = value; }
 
         // ---- states ----
@@ -217,13 +164,6 @@ namespace UnityEngine
             return l;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { Layer l; return layers.TryGetValue(layerIndex, out l) ? l.current : default(AnimatorStateInfo); }
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { Layer l; return layers.TryGetValue(layerIndex, out l) && l.inTransition ? l.next : default(AnimatorStateInfo); }
-        public bool IsInTransition(int layerIndex) { Layer l; return layers.TryGetValue(layerIndex, out l) && l.inTransition; }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour { return GetBehaviours<T>().FirstOrDefault(); }
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour { return behaviours.Select(b => b.behaviour).OfType<T>().Where(b => b != null).Distinct().ToArray(); }
-
         void ChangeState(int layer, AnimatorStateInfo info, bool updateWhenSame)
         {
             Layer l = GetLayer(layer);
@@ -234,7 +174,6 @@ namespace UnityEngine
             bool hadState = l.hasState;
             l.current = info;
             l.hasState = true;
-            l.inTransition = false;
             if (same)
             {
                 if (updateWhenSame) foreach (StateMachineBehaviour b in BehavioursOf(layer, info)) b.OnStateUpdate(this, info, layer);
@@ -250,18 +189,13 @@ namespace UnityEngine
                 .Select(b => b.behaviour).ToList();
         }
 
-        public void Play(string stateName) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
-        public void Play(string stateName, int layer, float normalizedTime) { Play(StringToHash(stateName), layer, normalizedTime); }
         public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
-        public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
 
         /// <summary>Goes to a state the layer has been in (or was told about) by its full path or
         /// short name hash, from normalizedTime (0 when not given). The same state restarts without
         /// calling the behaviours; another state exits the old one and enters the new one.</summary>
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {
-            LastPlayedHash = stateNameHash;
             int index = layer < 0 ? 0 : layer;
             AnimatorStateInfo target;
             if (!knownStates.TryGetValue(stateNameHash, out target))
@@ -272,12 +206,5 @@ namespace UnityEngine
             float time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
             ChangeState(index, target.WithTime(time), false);
         }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(StringToHash(stateName), -1, float.NegativeInfinity); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(StringToHash(stateName), layer, float.NegativeInfinity); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { Play(StringToHash(stateName), layer, normalizedTimeOffset); }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration) { Play(stateHashName, -1, float.NegativeInfinity); }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer) { Play(stateHashName, layer, float.NegativeInfinity); }
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset) { Play(stateHashName, layer, normalizedTimeOffset); }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Input and KeyCode (the Unity engine is not available here): keys and
-// mouse buttons are held or released by the host (SetKey, SetMouseButton) between frames; a press
-// or release counts as "Down" / "Up" during the next frame the host runs.
+// mouse buttons (KeyCode.Mouse0 and up) are held or released by the host (SetKey) between frames;
+// a press counts as "Down" during the next frame the host runs.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -179,29 +179,18 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly Dictionary<KeyCode, int> downFrame = new Dictionary<KeyCode, int>();
-        static readonly Dictionary<KeyCode, int> upFrame = new Dictionary<KeyCode, int>();
 
-        static Input() { UnityStandIn.WorldReset += () => { held.Clear(); downFrame.Clear(); upFrame.Clear(); mousePosition = Vector3.zero; }; }
+        static Input() { UnityStandIn.WorldReset += () => { held.Clear(); downFrame.Clear(); }; }
 
-        /// <summary>Stand-in only: holds or releases a key; the change shows as GetKeyDown / GetKeyUp in the next frame.</summary>
+        /// <summary>Stand-in only: holds or releases a key; a press shows as GetKeyDown in the next frame.</summary>
         public static void SetKey(KeyCode key, bool isHeld)
         {
             if (isHeld == held.Contains(key)) return;
             if (isHeld) { held.Add(key); downFrame[key] = Time.frameCount + 1; }
-            else { held.Remove(key); upFrame[key] = Time.frameCount + 1; }
+            else held.Remove(key);
         }
-        /// <summary>Stand-in only: mouse button 0, 1, 2... held or released (KeyCode.Mouse0 and up).</summary>
-        public static void SetMouseButton(int button, bool isHeld) { SetKey(KeyCode.Mouse0 + button, isHeld); }
 
-        public static Vector3 mousePosition { get; set; }
-        public static bool anyKey { get { return held.Count > 0; } }
-        public static bool anyKeyDown { get { foreach (KeyCode k in held) if (GetKeyDown(k)) return true; return false; } }
-
-        public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { int f; return downFrame.TryGetValue(key, out f) && f == Time.frameCount; }
-        public static bool GetKeyUp(KeyCode key) { int f; return upFrame.TryGetValue(key, out f) && f == Time.frameCount; }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
     }
 }

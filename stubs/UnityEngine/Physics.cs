@@ -7,8 +7,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
-
     public class Collider : Component
     {
         [SerializeField] bool m_Enabled = true;
@@ -66,15 +64,11 @@ namespace UnityEngine
     public class Collision
     {
         /// <summary>Stand-in only: a collision with the given collider.</summary>
-        public Collision(Collider collider, Vector3 relativeVelocity = default(Vector3))
+        public Collision(Collider collider)
         {
             this.collider = collider;
-            this.relativeVelocity = relativeVelocity;
         }
         public Collider collider { get; private set; }
-        public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Vector3 relativeVelocity { get; private set; }
     }
 
     public struct RaycastHit
@@ -89,7 +83,6 @@ namespace UnityEngine
             this.normal = normal;
             this.distance = distance;
         }
-        public Collider collider { get { return hitCollider; } }
         public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
@@ -98,7 +91,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = -5;
         static readonly HashSet<long> ignored = new HashSet<long>();
 
         static Physics() { UnityStandIn.WorldReset += () => ignored.Clear(); }
@@ -121,11 +113,5 @@ namespace UnityEngine
         {
             return collider1 != null && collider2 != null && ignored.Contains(Key(collider1, collider2));
         }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return false; }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { hitInfo = default(RaycastHit); return false; }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return false; }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { hitInfo = default(RaycastHit); return false; }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) { return new RaycastHit[0]; }
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
             modes = new[] { Mode(1280, 720, 60), Mode(1600, 900, 60), Mode(1920, 1080, 60) };
             screenWidth = 1920; screenHeight = 1080; screenRefresh = 60;
             mode = FullScreenMode.FullScreenWindow;
-            dpi = 96f;
         }
 
         static Resolution Mode(int w, int h, int hz) { return new Resolution { width = w, height = h, refreshRate = hz }; }
@@ -53,20 +52,13 @@ namespace UnityEngine
         }
         public static int width { get { return screenWidth; } }
         public static int height { get { return screenHeight; } }
-        public static float dpi { get; set; }
         public static FullScreenMode fullScreenMode { get { return mode; } set { mode = value; } }
-        public static bool fullScreen
-        {
-            get { return mode != FullScreenMode.Windowed; }
-            set { if (value != fullScreen) mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
 
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
         }
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode) { SetResolution(width, height, fullscreenMode, 0); }
         /// <summary>A refresh rate of 0 keeps the desktop's.</summary>
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
         {

@@ -22,23 +22,12 @@ namespace UnityEngine
     {
         Sprite() { name = ""; }
 
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        /// <summary>The pivot in pixels from the rectangle's bottom-left corner, as Unity gives it.</summary>
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
-
         /// <summary>pivot is normalised (0..1) within the rectangle.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
             return new Sprite
             {
-                name = texture == null ? "" : texture.name,
-                texture = texture,
-                rect = rect,
-                pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                pixelsPerUnit = pixelsPerUnit
+                name = texture == null ? "" : texture.name
             };
         }
     }

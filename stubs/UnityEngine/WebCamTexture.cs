@@ -10,10 +10,8 @@ namespace UnityEngine
     public struct WebCamDevice
     {
         internal string m_Name;
-        internal bool m_IsFrontFacing;
 
         public string name { get { return m_Name; } }
-        public bool isFrontFacing { get { return m_IsFrontFacing; } }
     }
 
     public sealed class WebCamTexture : Texture
@@ -31,28 +29,19 @@ namespace UnityEngine
 
         public static WebCamDevice[] devices { get { return deviceList.ToArray(); } }
 
-        public WebCamTexture() : this("", 0, 0, 0) { }
-
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
             name = "";
             this.deviceName = string.IsNullOrEmpty(deviceName) && deviceList.Count > 0 ? deviceList[0].name : deviceName;
-            this.requestedWidth = requestedWidth;
-            this.requestedHeight = requestedHeight;
-            this.requestedFPS = requestedFPS;
             width = requestedWidth > 0 ? requestedWidth : 16;
             height = requestedHeight > 0 ? requestedHeight : 16;
         }
 
         public string deviceName { get; set; }
-        public int requestedWidth { get; set; }
-        public int requestedHeight { get; set; }
-        public float requestedFPS { get; set; }
         public bool isPlaying { get; private set; }
 
         /// <summary>Plays only when the device exists, as a missing camera gives no picture.</summary>
         public void Play() { isPlaying = deviceList.Any(d => d.name == deviceName); }
-        public void Pause() { isPlaying = false; }
         public void Stop() { isPlaying = false; }
     }
 }

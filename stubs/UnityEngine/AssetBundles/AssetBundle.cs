@@ -55,23 +55,6 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundle LoadFromMemory(byte[] binary) { return LoadFromMemory(binary, 0); }
-        public static AssetBundle LoadFromMemory(byte[] binary, uint crc)
-        {
-            if (binary == null) throw new ArgumentNullException("binary");
-            List<KeyValuePair<string, byte[]>> read;
-            try { read = ReadEntries(binary); }
-            catch (InvalidDataException) { Debug.LogError("Failed to decompress data for the AssetBundle 'Memory'."); return null; }
-            return Create("", read);
-        }
-
-        public static AssetBundle[] GetAllLoadedAssetBundles() { return loaded.Where(b => b != null).ToArray(); }
-
-        public static void UnloadAllAssetBundles(bool unloadAllObjects)
-        {
-            foreach (AssetBundle b in loaded.ToList()) b.Unload(unloadAllObjects);
-        }
-
         static bool IsScene(string path) { return path.EndsWith(".unity", StringComparison.OrdinalIgnoreCase); }
 
         public string[] GetAllAssetNames()
@@ -102,28 +85,12 @@ namespace UnityEngine
         public bool Contains(string name) { return Find(name) >= 0; }
 
         public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
-        public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
         public Object LoadAsset(string name, Type type)
         {
             if (name == null) throw new ArgumentNullException("name");
             if (this == null) return null;
             int index = Find(name);
             return index < 0 ? null : Load(index, type);
-        }
-
-        public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
-        public T[] LoadAllAssets<T>() where T : Object { return LoadAllAssets(typeof(T)).Cast<T>().ToArray(); }
-        public Object[] LoadAllAssets(Type type)
-        {
-            var list = new List<Object>();
-            if (this == null) return list.ToArray();
-            for (int i = 0; i < entries.Count; i++)
-            {
-                if (IsScene(entries[i].Key)) continue;
-                Object o = Load(i, type);
-                if (o != null) list.Add(o);
-            }
-            return list.ToArray();
         }
 
         Object Load(int index, Type type)

@@ -9,8 +9,6 @@ namespace UnityEngine
 {
     public static class Caching
     {
-        public static bool ready { get { return true; } }
-
         static string Root { get { return Path.Combine(Application.persistentDataPath, "UnityCache"); } }
 
         /// <summary>The bundle name a URL or a name stands for: its last path part, without query.</summary>
@@ -33,43 +31,6 @@ namespace UnityEngine
         public static bool IsVersionCached(string url, Hash128 hash)
         {
             return hash.isValid && File.Exists(DataFile(url, hash));
-        }
-        public static bool IsVersionCached(CachedAssetBundle cachedBundle) { return IsVersionCached(cachedBundle.name, cachedBundle.hash); }
-
-        public static bool ClearCache()
-        {
-            if (Directory.Exists(Root)) Directory.Delete(Root, true);
-            return true;
-        }
-
-        public static bool ClearCachedVersion(string assetBundleName, Hash128 hash)
-        {
-            string folder = Path.GetDirectoryName(DataFile(assetBundleName, hash));
-            if (!Directory.Exists(folder)) return false;
-            Directory.Delete(folder, true);
-            return true;
-        }
-
-        public static bool ClearOtherCachedVersions(string assetBundleName, Hash128 hash)
-        {
-            var versions = new List<Hash128>();
-            GetCachedVersions(assetBundleName, versions);
-            foreach (Hash128 v in versions)
-                if (v != hash) ClearCachedVersion(assetBundleName, v);
-            return true;
-        }
-
-        public static void GetCachedVersions(string assetBundleName, List<Hash128> outCachedVersions)
-        {
-            if (outCachedVersions == null) throw new ArgumentNullException("outCachedVersions");
-            outCachedVersions.Clear();
-            string folder = Path.Combine(Root, BundleName(assetBundleName));
-            if (!Directory.Exists(folder)) return;
-            foreach (string dir in Directory.GetDirectories(folder))
-            {
-                Hash128 h = Hash128.Parse(Path.GetFileName(dir));
-                if (h.isValid && File.Exists(Path.Combine(dir, "__data"))) outCachedVersions.Add(h);
-            }
         }
     }
 }

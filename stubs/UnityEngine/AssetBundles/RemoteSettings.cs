@@ -27,30 +27,11 @@ namespace UnityEngine
             UnityStandIn.AddOperation(fetch);
         }
 
-        public static bool HasKey(string key) { return key != null && values.ContainsKey(key); }
-
-        public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
             object v;
             if (key == null || !values.TryGetValue(key, out v) || v == null) return defaultValue;
             return Convert.ToString(v, CultureInfo.InvariantCulture);
-        }
-
-        public static int GetInt(string key) { return GetInt(key, 0); }
-        public static int GetInt(string key, int defaultValue)
-        {
-            object v;
-            if (key == null || !values.TryGetValue(key, out v) || v == null) return defaultValue;
-            try { return Convert.ToInt32(v, CultureInfo.InvariantCulture); } catch (Exception) { return defaultValue; }
-        }
-
-        public static bool GetBool(string key) { return GetBool(key, false); }
-        public static bool GetBool(string key, bool defaultValue)
-        {
-            object v;
-            if (key == null || !values.TryGetValue(key, out v) || v == null) return defaultValue;
-            try { return Convert.ToBoolean(v, CultureInfo.InvariantCulture); } catch (Exception) { return defaultValue; }
         }
     }
 }

@@ -18,12 +18,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current
         {
             get { return systems.Count > 0 ? systems[0] : null; }
-            set
-            {
-                if (value == null) return;
-                systems.Remove(value);
-                systems.Insert(0, value);
-            }
         }
 
         public GameObject currentSelectedGameObject { get { return selected; } }

@@ -11,21 +11,8 @@ namespace UnityEngine.EventSystems
     {
         public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
-        public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
-        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
-
-        public static T ValidateEventData<T>(BaseEventData data) where T : class
-        {
-            if (data != null && !(data is T))
-                throw new ArgumentException("Invalid type: " + data.GetType() + " passed to event expecting " + typeof(T));
-            return data as T;
-        }
 
         static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
         {
@@ -51,28 +38,6 @@ namespace UnityEngine.EventSystems
                 catch (Exception e) { UnityStandIn.LogException(e); }
             }
             return handlers.Count > 0;
-        }
-
-        /// <summary>Executes on the first object from root up through its parents that handles T; returns that object or null.</summary>
-        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-        {
-            if (root == null) return null;
-            for (Transform t = root.transform; t != null; t = t.parent)
-            {
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-                if (eventData != null && eventData.used) break;
-            }
-            return null;
-        }
-
-        public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler { return Handlers<T>(go).Count > 0; }
-
-        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-        {
-            if (root == null) return null;
-            for (Transform t = root.transform; t != null; t = t.parent)
-                if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
-            return null;
         }
     }
 }

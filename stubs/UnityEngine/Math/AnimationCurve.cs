@@ -29,8 +29,6 @@ namespace UnityEngine
 
         public int length => m_Keys.Count;
 
-        public Keyframe this[int index] => m_Keys[index];
-
         private void SortKeys()
         {
             // Stable sort by time.
@@ -46,46 +44,6 @@ namespace UnityEngine
                 m_Keys[j + 1] = k;
             }
         }
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        // Returns the index of the added key, or -1 if a key already exists at that time.
-        public int AddKey(Keyframe key)
-        {
-            int index = 0;
-            while (index < m_Keys.Count && m_Keys[index].time < key.time) index++;
-            if (index < m_Keys.Count && m_Keys[index].time == key.time) return -1;
-            m_Keys.Insert(index, key);
-            return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            if (index < 0 || index >= m_Keys.Count) throw new ArgumentOutOfRangeException(nameof(index));
-            m_Keys.RemoveAt(index);
-            int newIndex = AddKey(key);
-            if (newIndex == -1)
-            {
-                // Key at the same time exists: replace it, as Unity does.
-                for (int i = 0; i < m_Keys.Count; i++)
-                {
-                    if (m_Keys[i].time == key.time)
-                    {
-                        m_Keys[i] = key;
-                        return i;
-                    }
-                }
-            }
-            return newIndex;
-        }
-
-        public void RemoveKey(int index)
-        {
-            if (index < 0 || index >= m_Keys.Count) throw new ArgumentOutOfRangeException(nameof(index));
-            m_Keys.RemoveAt(index);
-        }
-
-        public void ClearKeys() { m_Keys.Clear(); }
 
         public float Evaluate(float time)
         {
@@ -136,28 +94,6 @@ namespace UnityEngine
             return new AnimationCurve(
                 new Keyframe(timeStart, valueStart, 0f, tangent),
                 new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(
-                new Keyframe(timeStart, valueStart, 0f, 0f),
-                new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, value));
-            }
-            return new AnimationCurve(
-                new Keyframe(timeStart, value, 0f, 0f),
-                new Keyframe(timeEnd, value, 0f, 0f));
         }
 
         public bool Equals(AnimationCurve other)

@@ -17,19 +17,7 @@ namespace UnityEngine
             m_XMin = x; m_YMin = y; m_Width = width; m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size)
-        {
-            m_XMin = position.x; m_YMin = position.y; m_Width = size.x; m_Height = size.y;
-        }
-
-        public Rect(Rect source)
-        {
-            m_XMin = source.m_XMin; m_YMin = source.m_YMin; m_Width = source.m_Width; m_Height = source.m_Height;
-        }
-
         public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public void Set(float x, float y, float width, float height)
         {
@@ -109,49 +97,6 @@ namespace UnityEngine
             return xAxis && yAxis;
         }
 
-        private static Rect OrderMinMax(Rect rect)
-        {
-            if (rect.xMin > rect.xMax)
-            {
-                float temp = rect.xMin;
-                rect.xMin = rect.xMax;
-                rect.xMax = temp;
-            }
-            if (rect.yMin > rect.yMax)
-            {
-                float temp = rect.yMin;
-                rect.yMin = rect.yMax;
-                rect.yMax = temp;
-            }
-            return rect;
-        }
-
-        public bool Overlaps(Rect other) =>
-            other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
-        public bool Overlaps(Rect other, bool allowInverse)
-        {
-            Rect self = this;
-            if (allowInverse)
-            {
-                self = OrderMinMax(self);
-                other = OrderMinMax(other);
-            }
-            return self.Overlaps(other);
-        }
-
-        public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 normalizedRectCoordinates) => new Vector2(
-            Mathf.Lerp(rectangle.x, rectangle.xMax, normalizedRectCoordinates.x),
-            Mathf.Lerp(rectangle.y, rectangle.yMax, normalizedRectCoordinates.y));
-
-        public static Vector2 PointToNormalized(Rect rectangle, Vector2 point) => new Vector2(
-            Mathf.InverseLerp(rectangle.x, rectangle.xMax, point.x),
-            Mathf.InverseLerp(rectangle.y, rectangle.yMax, point.y));
-
-        public static bool operator ==(Rect lhs, Rect rhs) =>
-            lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
-        public static bool operator !=(Rect lhs, Rect rhs) => !(lhs == rhs);
-
         public override bool Equals(object other) => other is Rect r && Equals(r);
         public bool Equals(Rect other) =>
             x.Equals(other.x) && y.Equals(other.y) && width.Equals(other.width) && height.Equals(other.height);
@@ -159,7 +104,6 @@ namespace UnityEngine
             x.GetHashCode() ^ (width.GetHashCode() << 2) ^ (y.GetHashCode() >> 2) ^ (height.GetHashCode() >> 1);
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
         public string ToString(string format, IFormatProvider formatProvider)
         {
             if (string.IsNullOrEmpty(format)) format = "F2";

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking.DownloadHandler, DownloadHandlerBuffer and
+// Stand-in for UnityEngine.Networking.DownloadHandler and
 // DownloadHandlerAssetBundle (the Unity engine is not available here). The body is received on
 // the request's background task; isDone turns true on the frame the request completes. The
 // asset-bundle handler reads the body as a zip (see AssetBundle.cs) and, when it was given a
@@ -18,15 +18,6 @@ namespace UnityEngine.Networking
 
         public bool isDone { get; internal set; }
         public string error { get; internal set; }
-        public byte[] data { get { return GetData(); } }
-        public string text { get { return GetText(); } }
-
-        protected virtual byte[] GetData() { return received; }
-        protected virtual string GetText()
-        {
-            byte[] d = GetData();
-            return d == null ? null : Encoding.UTF8.GetString(d);
-        }
 
         /// <summary>On the background task: takes the body; returns an error text when the data
         /// cannot be used.</summary>
@@ -39,15 +30,9 @@ namespace UnityEngine.Networking
         public virtual void Dispose() { received = null; }
     }
 
-    public sealed class DownloadHandlerBuffer : DownloadHandler
-    {
-        public DownloadHandlerBuffer() { }
-    }
-
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         readonly string url;
-        readonly string cacheName;
         internal readonly Hash128 hash;
         readonly uint crc;
         string bundleName;
@@ -56,16 +41,12 @@ namespace UnityEngine.Networking
 
         public DownloadHandlerAssetBundle(string url, uint crc) { this.url = url; this.crc = crc; }
         public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc) { this.url = url; this.hash = hash; this.crc = crc; }
-        public DownloadHandlerAssetBundle(string url, CachedAssetBundle cachedBundle, uint crc)
-        {
-            this.url = url; cacheName = cachedBundle.name; hash = cachedBundle.hash; this.crc = crc;
-        }
 
         /// <summary>The cache file for this bundle, or null when it is not to be cached.</summary>
         internal string CacheFile(string requestUrl)
         {
             if (!hash.isValid) return null;
-            return Caching.DataFile(!string.IsNullOrEmpty(cacheName) ? cacheName : url ?? requestUrl, hash);
+            return Caching.DataFile(url ?? requestUrl, hash);
         }
 
         internal override string Receive(byte[] body, string requestUrl)
@@ -75,9 +56,6 @@ namespace UnityEngine.Networking
             catch (Exception) { entries = null; return "Failed to decompress data for the AssetBundle '" + (url ?? requestUrl) + "'."; }
             return null;
         }
-
-        protected override byte[] GetData() { throw new NotSupportedException("Raw data access is not supported for asset bundles"); }
-        protected override string GetText() { throw new NotSupportedException("String access is not supported for asset bundles"); }
 
         /// <summary>The loaded bundle once the request is done without error; the same object each time.</summary>
         public AssetBundle assetBundle

@@ -22,7 +22,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public class UnityWebRequest : IDisposable
@@ -62,7 +61,6 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url) : this() { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
-        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() }; }
         public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
 
         public string url { get; set; }
@@ -74,11 +72,7 @@ namespace UnityEngine.Networking
 
         public Result result { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
         public bool isDone { get { return operation != null && operation.isDone; } }
-        public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
-        public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref received); } }
         public float downloadProgress
         {
             get
@@ -88,19 +82,6 @@ namespace UnityEngine.Networking
                 long total = Interlocked.Read(ref expected);
                 return total > 0 ? Math.Min(1f, (float)Interlocked.Read(ref received) / total) : 0f;
             }
-        }
-
-        public void SetRequestHeader(string name, string value)
-        {
-            if (string.IsNullOrEmpty(name)) throw new ArgumentException("Cannot set a Request Header with a null or empty name");
-            if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot modify headers");
-            requestHeaders[name] = value;
-        }
-
-        public string GetRequestHeader(string name)
-        {
-            string v;
-            return name != null && requestHeaders.TryGetValue(name, out v) ? v : null;
         }
 
         public string GetResponseHeader(string name)
@@ -113,7 +94,7 @@ namespace UnityEngine.Networking
         {
             if (disposed) throw new ObjectDisposedException("UnityWebRequest");
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request cannot be sent again");
-            operation = new UnityWebRequestAsyncOperation { webRequest = this, allowSceneActivation = false };
+            operation = new UnityWebRequestAsyncOperation { allowSceneActivation = false };
             operation.onDone = Apply;
             result = Result.InProgress;
             UnityStandIn.AddOperation(operation);
@@ -305,7 +286,6 @@ namespace UnityEngine.Networking
             if (outcome == null) return;
             result = outcome.result;
             error = outcome.error;
-            responseCode = outcome.code;
             responseHeaders = outcome.headers;
             if (downloadHandler != null)
             {
