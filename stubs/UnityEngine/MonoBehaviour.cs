@@ -115,6 +115,8 @@ namespace UnityEngine
     {
         internal Action onDone;
         internal int framesLeft = 1;
+        /// <summary>Work done off the frame loop; the operation completes on the first frame after it ends.</summary>
+        internal System.Threading.Tasks.Task work;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;

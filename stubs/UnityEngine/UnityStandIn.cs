@@ -7,6 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -60,9 +61,14 @@ namespace UnityEngine
             }
             foreach (Component c in AllComponents())
                 if (c.started && c is MonoBehaviour && ((Behaviour)c).isActiveAndEnabled) SendMessageTo(c, "Update");
+            // While operations wait on work off the frame loop, the frame lasts up to FrameTime of
+            // real time for it, as a frame of the game would.
+            Task[] working = operations.Where(op => op.work != null && !op.work.IsCompleted).Select(op => op.work).ToArray();
+            if (working.Length > 0) Task.WaitAny(working, Math.Max(1, (int)(FrameTime * 1000f)));
             foreach (var op in operations.ToList())
             {
                 if (op.isDone) { operations.Remove(op); continue; }
+                if (op.work != null && !op.work.IsCompleted) continue;
                 if (!op.allowSceneActivation) { op.progress = 0.9f; continue; }
                 if (--op.framesLeft > 0) { op.progress = 0.5f; continue; }
                 operations.Remove(op);

@@ -94,7 +94,7 @@ namespace UnityEngine.Networking
         {
             if (disposed) throw new ObjectDisposedException("UnityWebRequest");
             if (operation != null) throw new InvalidOperationException("UnityWebRequest has already been sent and its request cannot be sent again");
-            operation = new UnityWebRequestAsyncOperation { allowSceneActivation = false };
+            operation = new UnityWebRequestAsyncOperation();
             operation.onDone = Apply;
             result = Result.InProgress;
             UnityStandIn.AddOperation(operation);
@@ -104,7 +104,7 @@ namespace UnityEngine.Networking
             if (cacheFile != null && File.Exists(cacheFile))
             {
                 string requestUrl = url;
-                RequestPump.Track(Task.Run(() => Finish(FromCache(cacheFile, requestUrl))));
+                operation.work = Task.Run(() => Finish(FromCache(cacheFile, requestUrl)));
                 return operation;
             }
 
@@ -132,7 +132,7 @@ namespace UnityEngine.Networking
             DownloadHandler handler = downloadHandler;
             CertificateHandler certificates = certificateHandler;
             CancellationToken token = cancel.Token;
-            RequestPump.Track(Task.Run(() => Send(original, target, verb, headers, handler, certificates, cacheFile, token)));
+            operation.work = Task.Run(() => Send(original, target, verb, headers, handler, certificates, cacheFile, token));
             return operation;
         }
 
@@ -276,7 +276,6 @@ namespace UnityEngine.Networking
             if (outcome.body != null) Interlocked.Exchange(ref received, outcome.body.LongLength);
             Volatile.Write(ref pending, outcome);
             Thread.MemoryBarrier();
-            operation.allowSceneActivation = true;
         }
 
         /// <summary>Main thread, when the frame loop completes the operation.</summary>
@@ -308,39 +307,6 @@ namespace UnityEngine.Networking
             Abort();
             if (downloadHandler != null) downloadHandler.Dispose();
             if (certificateHandler != null) certificateHandler.Dispose();
-        }
-    }
-
-    /// <summary>While requests are in flight, a one-frame operation on the frame loop waits up to a
-    /// frame's real time for them each frame (stand-in internal).</summary>
-    internal static class RequestPump
-    {
-        static readonly List<Task> inFlight = new List<Task>();
-        static bool pumping;
-
-        static RequestPump() { UnityStandIn.WorldReset += () => { lock (inFlight) inFlight.Clear(); pumping = false; }; }
-
-        internal static void Track(Task task)
-        {
-            lock (inFlight) inFlight.Add(task);
-            if (!pumping) Schedule();
-        }
-
-        static void Schedule()
-        {
-            pumping = true;
-            var frame = new AsyncOperation();
-            frame.completed += op => Pump();
-            UnityStandIn.AddOperation(frame);
-        }
-
-        static void Pump()
-        {
-            Task[] waiting;
-            lock (inFlight) { inFlight.RemoveAll(t => t.IsCompleted); waiting = inFlight.ToArray(); }
-            if (waiting.Length == 0) { pumping = false; return; }
-            Task.WaitAny(waiting, Math.Max(1, (int)(UnityStandIn.FrameTime * 1000f)));
-            Schedule();
         }
     }
 }
