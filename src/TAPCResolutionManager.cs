@@ -375,6 +375,7 @@ public class TAPCResolutionManager : PersistentSingleton<TAPCResolutionManager>
         TAFileUtils.Instance.SetInt("heightResolution", height);
         TAFileUtils.Instance.SetInt("refreshResolution", refreshRate);
         TAFileUtils.Instance.SetBool("windowedResolution", windowed);
+        PRIBEVAN.AppSettings.Save();
     }
 
     private IEnumerator GetSavedResolution()

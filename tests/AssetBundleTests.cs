@@ -125,16 +125,8 @@ public class AssetBundleTests
     /// canvas and its downloading and error screens.</summary>
     static AssetBundleService Start(bool restart = false)
     {
-        if (!restart) World.Start();
-        else
-        {
-            // the save system, which holds the prefs, has loaded before the game's first scene wakes
-            Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
-            World.Reset(World.PersistentPath);
-            Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
-            new GameObject("Start").AddComponent<GameStarter>();
-            Assert.True(UnityStandIn.RunUntil(() => ServiceManager.Instance.FinishedPulse, 2000));
-        }
+        if (restart) Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished)); // quit once the save file is written
+        World.Start(restart ? World.PersistentPath : null);
         var modals = ModalService.Instance;
         canvas = new GameObject("ModalCanvas").transform;
         Link(modals, "_spawnCanvas", canvas);

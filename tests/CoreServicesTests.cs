@@ -183,7 +183,6 @@ public class CoreServicesTests
         Assert.True(UnityStandIn.RunUntil(() => SceneService.Instance.IsLoaded && SceneManager.GetSceneByName("Art").isLoaded, 100));
         var probe = Add<ResetProbe>("Probe");
         UnityEngine.Object.DontDestroyOnLoad(probe.gameObject);
-        new GameObject("Dialogue", typeof(Dialogue), typeof(DialogueImplementation));
         var doomed = Add<ResetProbe>("InMain");
         UnityStandIn.RunFrame();
         Assert.Equal(1, probe.Loaded);
@@ -195,7 +194,7 @@ public class CoreServicesTests
 
         Game.Instance.GoBackToMenuAndCloseSession();
         Assert.Equal(5, canvas.sortingOrder);
-        Assert.True(UnityStandIn.RunUntil(() => probe.Post == 1, 100));
+        Assert.True(UnityStandIn.RunUntil(() => probe.Post == 1, 100), string.Join("\n", UnityStandIn.Exceptions));
         Assert.Equal(1, probe.Pre);
         Assert.False(SceneService.IsSceneLoaded("Art"));
         Assert.False(SceneManager.GetSceneByName("Main").isLoaded);
@@ -203,6 +202,7 @@ public class CoreServicesTests
 
         MessageManager.BroadcastStatic<GameLoaded>();
         Assert.Equal(2, probe.Loaded);
+        Assert.Empty(UnityStandIn.Exceptions);
     }
 
     /// <summary>Runs a coroutine on a service, as the game does, until it ends.</summary>
@@ -220,7 +220,7 @@ public class CoreServicesTests
     {
         StartWithScenes("Town", "Art", "Live2D");
         string completed = null;
-        var root = Add<SceneRoot>("Town", "{\"_sceneName\":\"Town\",\"_onLoadComplete\":{},\"SceneDependency\":[\"Art\",\"Live2D\"]}");
+        var root = Add<SceneRoot>("Town", "{\"_sceneName\":\"Town\",\"SceneDependency\":[\"Art\",\"Live2D\"]}");
         root.RegisterOnLoadComplete(name => completed = name + ":" + SceneManager.GetSceneByName("Art").isLoaded + SceneManager.GetSceneByName("Live2D").isLoaded);
 
         Assert.True(UnityStandIn.RunUntil(() => completed != null, 300));

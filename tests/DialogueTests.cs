@@ -15,7 +15,17 @@ public class DialogueTests
     /// <summary>The scene a dialogue runs in: a panel with text and answers, and the runner.</summary>
     static DialogueAnswers BuildScene(out TextMeshProUGUI text)
     {
-        World.Reset();
+        TextMeshProUGUI shown = null;
+        DialogueAnswers built = null;
+        World.Start(null, () => built = BuildSceneObjects(ref shown));
+        text = shown;
+        var settings = DialogueService.Instance.Settings;
+        settings.GameDataSettings.AddDataReplacer('%', new DataReplacer(key => key == "name" ? "Ada" : key, (key, value) => value));
+        return built;
+    }
+
+    static DialogueAnswers BuildSceneObjects(ref TextMeshProUGUI text)
+    {
         var panelObject = new GameObject("DialoguePanel");
         panelObject.AddComponent<CanvasGroup>();
         text = panelObject.AddComponent<TextMeshProUGUI>();
@@ -41,10 +51,6 @@ public class DialogueTests
         var runner = new GameObject("Runner");
         runner.AddComponent<Dialogue>();
         runner.AddComponent<DialogueImplementation>().SetTextDelaySettings(0.03f, 0.015f, true);
-        new GameObject("Start").AddComponent<GameStarter>();
-        Assert.True(UnityStandIn.RunUntil(() => ServiceManager.HasInstance(false) && ServiceManager.Instance.FinishedPulse, 2000));
-        var settings = DialogueService.Instance.Settings;
-        settings.GameDataSettings.AddDataReplacer('%', new DataReplacer(key => key == "name" ? "Ada" : key, (key, value) => value));
         return answers;
     }
 

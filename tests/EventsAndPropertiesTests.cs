@@ -381,7 +381,6 @@ public class EventsAndPropertiesTests
     public void J16_FireAsapQueuesUntilTheEventCanFireAndTypeTriggersFireOneShotsWhenTheirConditionPasses()
     {
         Start();
-        Add<Dialogue>("Dialogue");
         var fired = new List<string>();
         Assert.False(GameEventService.FireASAP("C_Gated", null, fired.Add));
         Assert.False(GameEventService.FireASAP("C_Gated", null, fired.Add));

@@ -40,7 +40,6 @@ public class InputAndAchievementsTests
     static (TAStatsManagerBase stats, TAAchievementsManager achievements) StartAchievements(bool steamRunning, uint goal = 3, string persistentPath = null)
     {
         World.Start(persistentPath);
-        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
         SteamManager.StandInSetInitialized(steamRunning);
         new GameObject("SteamManager").AddComponent<SteamManager>();
         SteamUserStats.StandInDefineAchievements(Enum.GetNames(typeof(Achievements)));

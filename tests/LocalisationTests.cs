@@ -9,14 +9,6 @@ using Xunit;
 
 public class LocalisationTests
 {
-    /// <summary>A text label of the game's UI, as the language menu's labels implement it.</summary>
-    class Label : ILocalisedUI
-    {
-        public TextMeshProUGUI TextMeshGUI { get; set; }
-        public TMP_FontAsset OriginalFontAsset { get; set; }
-        public FontStyles OriginalBoldValue { get; set; }
-    }
-
     static LocalisationService Start(string language, string persistentPath = null)
     {
         World.Start(persistentPath);
@@ -68,10 +60,11 @@ public class LocalisationTests
 
         Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished)); // the save file is written
         World.Start(World.PersistentPath);
-        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
         Assert.Equal("Hindi", LocalisationService.GetLanguage());
+        Assert.Equal("खेिलए", LocalisationService.GetText("Menu_Play")); // loaded at the start
         World.Start();
         Assert.Equal("English", LocalisationService.GetLanguage());
+        Assert.Equal("Play", LocalisationService.GetText("Menu_Play"));
     }
 
     [Fact]
@@ -91,25 +84,31 @@ public class LocalisationTests
         World.Start();
         var loc = LocalisationService.Instance;
         var original = Resources.Load<TMP_FontAsset>("Fonts & Materials/Stanberry SDF");
-        var text = new GameObject("Label").AddComponent<TextMeshProUGUI>();
+        var go = new GameObject("Label");
+        go.SetActive(false);
+        var text = go.AddComponent<TextMeshProUGUI>();
         text.font = original;
-        text.fontStyle = FontStyles.Italic;
-        var label = new Label { TextMeshGUI = text, OriginalFontAsset = original, OriginalBoldValue = FontStyles.Bold };
-        int updates = 0;
-        loc.OnLanguageUpdated.AddListener(() => { updates++; Assert.True(LocalisationService.UpdateUI(label)); });
-
-        loc.ChangeLanguagePrebuilt("English"); // no override: the original font; the original bold is added back
-        Assert.Same(original, text.font);
-        Assert.Equal(FontStyles.Bold | FontStyles.Italic, text.fontStyle);
+        text.fontStyle = FontStyles.Bold | FontStyles.Italic;
+        var label = go.AddComponent<LocalisedLabel>();
+        JsonUtility.FromJsonOverwrite("{\"_localisationKey\":\"Menu_Play\"}", label);
+        go.SetActive(true);
+        UnityStandIn.RunFrame();
 
         loc.ChangeLanguagePrebuilt("Arabic"); // override table; italics dropped
+        Assert.Equal("2 بعلا", text.text);
         Assert.Equal("NotoSansArabic SDF", text.font.name);
         Assert.Equal(FontStyles.Bold, text.fontStyle);
 
         loc.ChangeLanguagePrebuilt("Hindi"); // no override font: the original comes back; bold dropped
+        Assert.Equal("खेिलए", text.text);
         Assert.Same(original, text.font);
         Assert.Equal(FontStyles.Normal, text.fontStyle);
-        Assert.Equal(3, updates);
+
+        text.fontStyle = FontStyles.Italic;
+        loc.ChangeLanguagePrebuilt("English"); // no override: the original font; the original bold is added back
+        Assert.Equal("Play", text.text);
+        Assert.Same(original, text.font);
+        Assert.Equal(FontStyles.Bold | FontStyles.Italic, text.fontStyle);
         Assert.False(LocalisationService.UpdateUI("Klingon", label));
     }
 

@@ -21,9 +21,7 @@ public class SavesTests
     {
         World.Start(path);
         SaveManifest.RefreshCache(); // a new process holds no cached manifest
-        var files = TAFileUtils.Instance;
-        Assert.True(World.RunWhileFilesWork(files.IsLoaded));
-        return files;
+        return TAFileUtils.Instance;
     }
 
     static TAFileUtils SaveAndRestart(TAFileUtils files)

@@ -14,10 +14,8 @@ public class StartTests
     [Fact]
     public void StartSetsUpEveryServiceAndPulsesGameLoadedToEarlyAndLateBehaviours()
     {
-        World.Reset();
-        var early = new GameObject("Early").AddComponent<Probe>();
-        new GameObject("Start").AddComponent<GameStarter>();
-        Assert.True(UnityStandIn.RunUntil(() => ServiceManager.HasInstance(false) && ServiceManager.Instance.FinishedPulse, 2000));
+        Probe early = null;
+        World.Start(null, () => early = new GameObject("Early").AddComponent<Probe>());
 
         var services = Object.FindObjectsOfType<MonoBehaviour>().OfType<IService>().ToList();
         Assert.Equal(11, services.Count);
@@ -27,5 +25,6 @@ public class StartTests
         UnityStandIn.RunFrames(3);
         Assert.Equal(1, early.Loaded);
         Assert.Equal(1, late.Loaded);
+        Assert.Empty(UnityStandIn.Exceptions);
     }
 }

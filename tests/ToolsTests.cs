@@ -281,6 +281,7 @@ public class ToolsTests
     public void TweenDemosMoveTheirTransformsOverFrames()
     {
         World.Start();
+        new GameObject("Broken").AddComponent<Basics>(); // its cubes left empty: safe mode kills its tweens
         var basics = new GameObject("Basics");
         basics.SetActive(false);
         var demo = basics.AddComponent<Basics>();
@@ -305,6 +306,7 @@ public class ToolsTests
         UnityStandIn.RunFrames(6 * 60 + 10);
         AssertNear(Vector3.zero, sequences.target.position);
         Assert.Equal(1f, sequences.target.localScale.y, 2);
+        Assert.Empty(UnityStandIn.Exceptions);
     }
 
     static void AssertNear(Vector3 expected, Vector3 actual)

@@ -70,6 +70,11 @@ public class UITests
         Assert.Equal(1f, group.alpha);
         Assert.True(group.interactable);
         Assert.True(group.blocksRaycasts);
+
+        panel.DisableInstant(); // nothing left enabling to cancel it back
+        UnityStandIn.RunFrame();
+        Assert.Equal(0f, group.alpha);
+        Assert.False(group.interactable);
         Assert.Empty(UnityStandIn.Exceptions);
     }
 
@@ -101,8 +106,17 @@ public class UITests
         UnityStandIn.RunSeconds(1f);
         Assert.Equal(new[] { "disabling", "disabled", "enabling", "enabled" }, calls);
 
-        var button = new GameObject("Back").AddComponent<NavigationButton>();
+        var logs = new List<string>();
+        Application.LogCallback record = (message, trace, type) => logs.Add(message);
+        Application.logMessageReceived += record;
+        var back = new GameObject("Back");
+        back.SetActive(false);
+        back.AddComponent<Button>().onClick.AddListener(() => calls.Add("clicked"));
+        var button = back.AddComponent<NavigationButton>();
         Link(button, "_button", button.GetComponent<Button>());
+        back.SetActive(true);
+        Application.logMessageReceived -= record;
+        Assert.DoesNotContain(logs, m => m.Contains("Button does not have an onclick action assigned"));
         button.SetInteractable(false);
         Assert.False(button.GetComponent<Button>().interactable);
     }
@@ -248,7 +262,6 @@ public class UITests
         Link(manager, "m_ResolutionText", new GameObject("ResolutionText").AddComponent<TextMeshProUGUI>());
         Link(manager, "m_RefreshText", new GameObject("RefreshText").AddComponent<TextMeshProUGUI>());
         go.SetActive(true);
-        Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.IsLoaded));
         UnityStandIn.RunFrame();
         return manager;
     }
@@ -278,7 +291,6 @@ public class UITests
         manager.AplyResolution();
         manager.ClosePanel();
         Assert.Equal("1280 x 720 @ 144Hz", Screen.currentResolution.ToString());
-        TAFileUtils.Instance.Save();
         Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
 
         World.Start(World.PersistentPath);
@@ -298,7 +310,6 @@ public class UITests
         Assert.Equal(1600, Screen.width);
         Assert.True(Field(manager, "m_WindowedText").activeSelf);
         Assert.False(Field(manager, "m_FullScreenText").activeSelf);
-        TAFileUtils.Instance.Save();
         Assert.True(World.RunWhileFilesWork(TAFileUtils.Instance.SaveController.AllSavesFinished));
 
         World.Start(World.PersistentPath);

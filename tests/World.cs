@@ -23,12 +23,16 @@ public static class World
         UnityStandIn.Reset(Path.Combine(Root, "Assets"), PersistentPath);
     }
 
-    /// <summary>Resets the world and starts the game; returns once GameLoaded went out.</summary>
-    public static GameStarter Start(string persistentPath = null)
+    /// <summary>Resets the world and starts the game; once the save file has loaded and the services
+    /// exist, the scene is built (as the first scene the game loads), and this returns once GameLoaded
+    /// went out.</summary>
+    public static GameStarter Start(string persistentPath = null, Action scene = null)
     {
         Reset(persistentPath);
         var starter = new GameObject("Start").AddComponent<GameStarter>();
-        Assert.True(UnityStandIn.RunUntil(() => ServiceManager.HasInstance(false) && ServiceManager.Instance.FinishedPulse, 2000), "the game did not load");
+        Assert.True(RunWhileFilesWork(() => ServiceManager.HasInstance(false)), "the save file did not load");
+        scene?.Invoke();
+        Assert.True(UnityStandIn.RunUntil(() => ServiceManager.Instance.FinishedPulse, 2000), "the game did not load");
         return starter;
     }
 

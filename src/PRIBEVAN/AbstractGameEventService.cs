@@ -152,11 +152,12 @@ namespace PRIBEVAN
 		}
 
 		/// <summary>
-		/// Events advance in LateUpdate, after every Update of the frame.
+		/// Events advance in LateUpdate, after every Update of the frame; not while a session reset
+		/// has no controller.
 		/// </summary>
 		protected virtual void LateUpdate()
 		{
-			_controller.Update();
+			_controller?.Update();
 		}
 
 

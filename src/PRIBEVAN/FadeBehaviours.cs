@@ -160,13 +160,13 @@ namespace PRIBEVAN
             {
                 Owner.SetActive(true);
             }
-            // This instant path sets the final state and calls OnEnabledCompleted, but not
-            // onComplete.
+            // This instant path sets the final state and completes at once.
             if (FadeTime == 0f)
             {
                 canvasGroup.interactable = true;
                 canvasGroup.blocksRaycasts = WasBlockingRaycasts;
                 canvasGroup.alpha = 1f;
+                onComplete?.Invoke();
                 ((AbstractUIElement)Behaviour).OnEnabledCompleted();
                 yield break;
             }

@@ -128,7 +128,7 @@ namespace PRIBEVAN
                 return true;
             }
             // Dirty check
-            if (Dialogue.Instance.IsRunning && Dialogue.Instance.implementation.LastDialogueGameEventRun != null && Dialogue.Instance.implementation.LastDialogueGameEventRun.Name == eventName)
+            if (Dialogue.Instance != null && Dialogue.Instance.IsRunning && Dialogue.Instance.implementation.LastDialogueGameEventRun != null && Dialogue.Instance.implementation.LastDialogueGameEventRun.Name == eventName)
             {
                 // While a dialogue is running and its last dialogue event has this name, the event
                 // is neither fired nor queued.

@@ -1,3 +1,5 @@
+using System.Collections;
+using _jalbeRen.TACoreUtils.FileUtils;
 using Lantaro.MyChild;
 using PRIBEVAN.Events;
 using PRIBEVAN.Quality;
@@ -6,8 +8,9 @@ using UnityEngine;
 namespace PRIBEVAN
 {
     /// <summary>
-    /// The start of the game, held by the first scene: creates the services on objects kept across
-    /// scene loads, loads the rule sets, and pulses GameLoaded once every service is set up.
+    /// The start of the game, held by the first scene: loads the rule sets, creates the services on
+    /// objects kept across scene loads once the save file has loaded (they read preferences as they
+    /// wake), and pulses GameLoaded once every service is set up.
     /// </summary>
     public class GameStarter : MonoBehaviour
     {
@@ -16,6 +19,12 @@ namespace PRIBEVAN
             FrameworkRules.Instance.LoadAllRules();
             GlobalProperties.Instance.LoadAllRules();
             InternalProperties.Instance.LoadAllRules();
+            StartCoroutine(CreateServices());
+        }
+
+        IEnumerator CreateServices()
+        {
+            yield return new WaitUntil(() => TAFileUtils.Instance.IsLoaded());
 
             CreateService<ServiceManager>().OnAllServicesSetup += OnAllServicesSetup;
             CreateService<Game>();

@@ -93,6 +93,7 @@ namespace PRIBEVAN {
 			GlobalProperties.Register("ChosenCharacter", OnChosenCharacterChanged);
 			// pre-seed before changes are applied
 			OnChosenCharacterChanged(GlobalProperties.Instance["ChosenCharacter"]);
+			LoadLanguagePrebuilt(Language);
 
 			if( OnLanguageUpdated != null)
 			{

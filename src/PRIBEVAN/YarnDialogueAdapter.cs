@@ -446,10 +446,12 @@ namespace PRIBEVAN
 		}
 
 		/// <summary>
-		/// Removes every listener on these events, including ones added outside this adapter.
+		/// Removes every listener on these events, including ones added outside this adapter; with
+		/// no runner in the scene there are none.
 		/// </summary>
 		public override void DeregisterAll()
 		{
+			if (Yarn == null) return;
 			Yarn.Dialogue.OnChatOptions.RemoveAllListeners();
 			Yarn.Dialogue.OnOptionlessChat.RemoveAllListeners();
 			Yarn.Dialogue.OnChatStart.RemoveAllListeners();
@@ -499,8 +501,9 @@ namespace PRIBEVAN
 
 		public override void Stop()
 		{
-			// IsProcessing is cleared even when no coroutine is being tracked.
-			Yarn.Dialogue.IsProcessing = false;
+			// IsProcessing is cleared even when no coroutine is being tracked; with no runner in
+			// the scene there is nothing to clear.
+			if (Yarn != null) Yarn.Dialogue.IsProcessing = false;
 
 			if (_yarnRunDialogueCoroutine != null)
 			{

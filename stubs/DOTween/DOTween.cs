@@ -58,10 +58,21 @@ namespace DG.Tweening
             driver = go.AddComponent<DOTweenComponent>();
         }
 
+        /// <summary>A tween that throws does not stop the others; in safe mode it is killed.</summary>
         internal static void Update(float deltaTime)
         {
             foreach (Tween t in playing.ToArray())
-                if (t.nested || t.Advance(deltaTime)) playing.Remove(t);
+            {
+                try
+                {
+                    if (t.nested || t.Advance(deltaTime)) playing.Remove(t);
+                }
+                catch (Exception e)
+                {
+                    if (useSafeMode) playing.Remove(t);
+                    else Debug.LogException(e);
+                }
+            }
         }
     }
 

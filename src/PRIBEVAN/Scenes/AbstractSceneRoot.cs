@@ -141,6 +141,11 @@ namespace PRIBEVAN.Scenes
         /// <param name="callback">An action to execute when this scene has completed loading, you receive this scenes name.</param>
         public void RegisterOnLoadComplete(UnityAction<string> callback)
         {
+            if (this._onLoadComplete == null)
+            {
+                this._onLoadComplete = new LoadComplete();
+            }
+
             // Removing the callback first keeps registration idempotent, so the callback fires
             // only once per completion.
             this._onLoadComplete.RemoveListener(callback);

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Events (the Unity engine is not available here): UnityAction
-// delegates and UnityEvents that call their runtime listeners in the order they were added.
+// delegates and UnityEvents that call their runtime listeners in the order they were added; with
+// no inspector, the listeners wired to an event stand for its persistent ones.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,9 +12,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-
-    public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
-    public enum PersistentListenerMode { EventDefined = 0, Void = 1, Object = 2, Int = 3, Float = 4, String = 5, Bool = 6 }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -28,12 +26,8 @@ namespace UnityEngine.Events
         }
         protected IEnumerable<Delegate> Snapshot() { return listeners == null ? Enumerable.Empty<Delegate>() : listeners.ToList(); }
         public void RemoveAllListeners() { if (listeners != null) listeners.Clear(); }
-        public int GetPersistentEventCount() { return 0; }
-        public string GetPersistentMethodName(int index) { return ""; }
-        public Object GetPersistentTarget(int index) { return null; }
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
-        /// <summary>Stand-in only: how many runtime listeners are attached.</summary>
-        public int ListenerCount { get { return listeners == null ? 0 : listeners.Count; } }
+        /// <summary>There is no inspector: the listeners wired to the event stand for the persistent ones.</summary>
+        public int GetPersistentEventCount() { return listeners == null ? 0 : listeners.Count; }
     }
 
     [Serializable]
