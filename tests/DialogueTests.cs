@@ -17,14 +17,14 @@ public class DialogueTests
     {
         TextMeshProUGUI shown = null;
         DialogueAnswers built = null;
-        World.Start(null, () => built = BuildSceneObjects(ref shown));
+        World.Start(null, () => built = BuildSceneObjects(out shown));
         text = shown;
         var settings = DialogueService.Instance.Settings;
         settings.GameDataSettings.AddDataReplacer('%', new DataReplacer(key => key == "name" ? "Ada" : key, (key, value) => value));
         return built;
     }
 
-    static DialogueAnswers BuildSceneObjects(ref TextMeshProUGUI text)
+    static DialogueAnswers BuildSceneObjects(out TextMeshProUGUI text)
     {
         var panelObject = new GameObject("DialoguePanel");
         panelObject.AddComponent<CanvasGroup>();
