@@ -59,8 +59,8 @@ public class DialogueTreeStatistics
 			Amounts.Add(name, 0);
 		}
 
-		// Each node is handled once. If several nodes share a colour, the last one's Visits
-		// replaces earlier values rather than adding to them.
+		// Each node is handled once. If several nodes share a colour, their Visits are
+		// added together.
 		foreach (var name in Dialogue.Instance.GetVisitedNodeNames().Distinct())
 		{
 			var node = Dialogue.Instance[name];
@@ -69,7 +69,7 @@ public class DialogueTreeStatistics
 				string colorName = Enum.GetName(typeof(Dialogue.NodeColor), node.color);
 				if (colorName.EqualsAny(valids, StringComparison.CurrentCulture))
 				{
-					Amounts[colorName] = node.Visits;
+					Amounts[colorName] += node.Visits;
 					Log.VisualLogs.AddOrUpdate(colorName, colorName + "Visits: " + node.Visits);
 				}
 			}
