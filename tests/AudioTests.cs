@@ -70,6 +70,9 @@ public class AudioTests : System.IDisposable
         audio.PlayMusicEvent("Main");
         audio.PlayMusicEvent("Music/Main", false);
         Assert.False(Active("MainTheme").StandInFadingOut);
+        audio.PlayMusicEvent("Main", true); // a restart of the same track
+        UnityStandIn.RunSeconds(1.5f);
+        Assert.True(audio.IsMusicPlaying("Main") && !fabric.StandInIsPaused("MainTheme"));
 
         audio.PlayMusicEvent("Battle");
         Assert.True(Active("MainTheme").StandInFadingOut);

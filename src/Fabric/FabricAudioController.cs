@@ -266,7 +266,14 @@ namespace Fabric
             if (IsMusicPlaying(_lastPlayingMusicEvent) &&
                 (_lastPlayingMusicEvent != musicEvent | restartIfPlaying))
             {
-                StopMusicEvent(_lastPlayingMusicEvent);
+                if (_lastPlayingMusicEvent == musicEvent)
+                {
+                    EventManager.Instance.PostEvent(Mapping[musicEvent], EventAction.PauseAllEvents);
+                }
+                else
+                {
+                    StopMusicEvent(_lastPlayingMusicEvent);
+                }
             }
 
             EventManager.Instance.PostEvent(Mapping[musicEvent], EventAction.PlayEvent);
