@@ -36,8 +36,8 @@ namespace Lantaro.MyChild
         public string ErrorMessage { get; private set; }
         
         /// <summary>
-        /// The passed useFallbackUrlIfPossible value is not kept; the field is always set to true,
-        /// so HasTimedOut never reports a timeout.
+        /// The passed useFallbackUrlIfPossible value is kept; while it is true, HasTimedOut never
+        /// reports a timeout.
         /// </summary>
         public AssetBundleLoader(string bundleName, bool isManifest, string hash, float timeout = -1f,
             bool useFallbackUrlIfPossible = false, MonoBehaviour assetBundleService = null)
@@ -48,7 +48,7 @@ namespace Lantaro.MyChild
             Failed = false;
             _downloadTimeout = timeout;
             _hash = hash;
-            _useFallbackUrlIfPossible = true;
+            _useFallbackUrlIfPossible = useFallbackUrlIfPossible;
         }
 
         /// <summary>
@@ -186,9 +186,8 @@ namespace Lantaro.MyChild
                     Singleton<AssetBundleService>.Instance.CurrentDownloadProgress = _downloadRequest.downloadProgress;
                 }
 
-                // Computed as previous minus current, so it is zero or negative while bytes arrive
-                // and only reaches 0.01 if progress falls back.
-                float stepProgress = previousProgress - _downloadRequest.downloadProgress;
+                // Computed as current minus previous, so it is positive while bytes arrive.
+                float stepProgress = _downloadRequest.downloadProgress - previousProgress;
                 previousProgress = _downloadRequest.downloadProgress;
 
                 // The fallback switch replaces _downloadRequest mid-loop and resets the timer, so
@@ -246,7 +245,7 @@ namespace Lantaro.MyChild
         
         /// <summary>
         /// True once the timer passes the timeout on the primary request while progress has not
-        /// dropped by 0.01 or more.
+        /// advanced by 0.01 or more.
         /// </summary>
         private bool ShouldAttemptFallbackUrl(float stepProgress)
         {
@@ -255,7 +254,7 @@ namespace Lantaro.MyChild
                 return false;
             }
 
-            if (_downloadTimer < _downloadTimeout)
+            if (_downloadTimeout <= 0f || _downloadTimer < _downloadTimeout)
             {
                 return false;
             }
