@@ -203,6 +203,10 @@ public class AssetBundleTests
         Run(service.DownloadBundle("localisation_english"));
         Assert.Same(loaded, service.GetBundle("localisation_english"));
         Assert.Empty(server.Taken());
+        loaded.Unload(false); // unloaded elsewhere: fetched again
+        Run(service.DownloadBundle("localisation_english"));
+        Assert.True(service.GetBundle("localisation_english") != null);
+        server.Taken();
 
         server.Manifest(H2);
         service = Start(restart: true);

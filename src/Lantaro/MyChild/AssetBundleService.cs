@@ -375,6 +375,9 @@ namespace Lantaro.MyChild
                         DownloadFilesCurrent++;
                         yield break;
                     }
+
+                    // The engine refuses a second copy of the same bundle while the old one is loaded.
+                    bundle.Value.Unload(false);
                 }
 
             }
@@ -405,8 +408,7 @@ namespace Lantaro.MyChild
                 yield break;
             }
 
-            // The older version is unloaded only after the new one loaded, so a failed update
-            // keeps the previous bundle usable.
+            // The older version was unloaded before the request; here its stale entry is dropped.
             if (foundPreviouslyLoadedAssetBundle)
             {
                 KeyValuePair<string, AssetBundle> assetBundle = _loadedAssetBundles[bundleName];
@@ -421,7 +423,7 @@ namespace Lantaro.MyChild
             DownloadFilesCurrent++;
             // Stored with the hash it was requested with, which is what the same-hash check above
             // compares against.
-            _loadedAssetBundles.Add(bundleName, new KeyValuePair<string, AssetBundle>(bundleHash, loadedAssetBundle));
+            _loadedAssetBundles[bundleName] = new KeyValuePair<string, AssetBundle>(bundleHash, loadedAssetBundle);
 
             StoreBundleHash(bundleName, bundleHash);
         }
@@ -508,6 +510,7 @@ namespace Lantaro.MyChild
         /// </summary>
         public IEnumerator LoadCachedBundle(string bundleName)
         {
+            _userCancelledDownload = false;
             // Get bundle dependencies from cache
             if (_assetBundleDependencies.ContainsKey(bundleName))
             {
