@@ -38,10 +38,15 @@ namespace Lantaro.MyChild
                 CancelFileSizeDownload();
             }
             
-            _fileSizeWebRequest = UnityWebRequest.Head(AssetBundleUtilities.GetPath(bundleName, true));
+            UnityWebRequest request = UnityWebRequest.Head(AssetBundleUtilities.GetPath(bundleName, true));
+            _fileSizeWebRequest = request;
             _fileSizeWebRequest.timeout = 2; // Cut off time after 2 seconds
            
-            yield return _fileSizeWebRequest.SendWebRequest();
+            yield return request.SendWebRequest();
+            if (_fileSizeWebRequest != request)
+            {
+                yield break;
+            }
             
 
             if (_fileSizeWebRequest.result != UnityWebRequest.Result.Success)
