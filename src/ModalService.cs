@@ -87,7 +87,12 @@ public class ModalService : PRIBEVAN.Service<ModalService> {
             // still exists.
             point.onClick.AddListener(onClickCallback);
         }
-        point.onClick.AddListener(HideGenericError);
+        var shownInstance = _genericErrorInstance;
+        point.onClick.AddListener(() => {
+            if (_genericErrorInstance == shownInstance) {
+                HideGenericError();
+            }
+        });
     }
 
     public void HideGenericError() {

@@ -167,6 +167,12 @@ public class UITests
         UnityStandIn.RunFrame();
         Assert.Equal(1, clicked);
         Assert.Equal(0, canvas.childCount);
+        modals.ShowGenericErrorScreen("E1", () => modals.ShowGenericErrorScreen("E2")); // a retry that fails again
+        canvas.GetChild(0).GetComponentInChildren<Button>().OnSubmit(null);
+        UnityStandIn.RunFrame();
+        Assert.Equal("E2", canvas.GetChild(0).GetComponentInChildren<TextMeshProUGUI>().text);
+        modals.HideGenericError();
+        UnityStandIn.RunFrame();
 
         modals.ShowNoGenericInternetScreen("java.net.UnknownHostException: host");
         Assert.True(modals.IsShowingAnyScreen());
