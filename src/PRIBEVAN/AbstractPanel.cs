@@ -184,6 +184,10 @@ namespace PRIBEVAN
 		/// </summary>
 		private void OnEnable()
 		{
+			// A wait cut short by deactivation no longer runs, so its flag must not block new
+			// delayed requests.
+			_isWaitingToFade = false;
+
 			// Applies a state request saved while the object could not become active, once it
 			// finally does.
 			if (_changeStateOnEnable)
