@@ -147,7 +147,7 @@ namespace PRIBEVAN
 				return;
 			}
 
-			if (Owner.activeInHierarchy)
+			if (!Owner.activeInHierarchy)
 			{
                 Owner.SetActive(true);
 			}
@@ -182,7 +182,7 @@ namespace PRIBEVAN
 				return;
 			}
 
-			if (Owner.activeInHierarchy)
+			if (!Owner.activeInHierarchy)
 			{
 				Owner.SetActive(true);
 			}
