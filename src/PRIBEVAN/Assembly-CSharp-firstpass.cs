@@ -1217,12 +1217,16 @@ namespace PRIBEVAN
                 }
             }else
             {
-                // The deltas are zeroed only on frames with no change. The Is* flags keep their
-                // last value until the next change is processed.
+                // The deltas are zeroed only on frames with no change. The Is* flags are cleared
+                // on those frames as well.
                 this.DeltaPos =  Zero;
                 this.DeltaRot = Identity;
                 this.DeltaLocalScale = Zero;
                 this.DeltaGlobalScale = Zero;
+                this.IsMoving = false;
+                this.IsRotating = false;
+                this.IsLocallyScaling = false;
+                this.IsGloballyScaling = false;
             }
 
             OnUpdate();
