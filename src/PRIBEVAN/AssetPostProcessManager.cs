@@ -86,10 +86,13 @@ namespace PRIBEVAN
             for ( var i = 0; i < derivedTypes.Length; i++ ) {
                 var type = derivedTypes[i];
                 // Only parameterless constructors are used; a processor type without one is logged
-                // and then fails at Invoke.
+                // and skipped.
                 var ctor = type.GetConstructor( new Type[] {});
                 
                 Log.ErrorIf("Processor", ctor == null, "Type constructor was null for type: '" + type + "'");
+                if ( ctor == null ) {
+                    continue;
+                }
                 
                 var instance = ctor.Invoke( new object[] {} );
                 
