@@ -60,7 +60,7 @@ namespace PRIBEVAN
 
 			if (_conditional != null)
 			{
-				if (property.Evaluate( _conditional ))
+				if (property != null && property.Evaluate( _conditional ))
 				{
 					Run();
 				}
