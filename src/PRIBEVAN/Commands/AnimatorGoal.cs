@@ -106,8 +106,8 @@ namespace PRIBEVAN.Commands
         }
 
         /// <summary>
-        /// The default run command key "Animator/ActivateTrigger" is not added by this handler's
-        /// CreateCommandList, which only registers the TriggerWithCallback key.
+        /// The default run command key is the TriggerWithCallback key, which this handler's
+        /// CreateCommandList registers.
         /// </summary>
         protected override void OnReset()
         {
@@ -115,7 +115,7 @@ namespace PRIBEVAN.Commands
             {
                 _animator = gameObject.GetComponent<Animator>();
             }
-            _runCommand = "Animator/ActivateTrigger";
+            _runCommand = "Animator/Triggerable/TriggerWithCallback";
         }
 
         public string AnimatorState
