@@ -69,6 +69,7 @@ namespace PRIBEVAN.Commands
     public class RaiseEventCoroutine : RaiseEventCommand, ICoroutineCommand
     {
         private ICoroutineCommand _coroutine;
+        private Coroutine _running;
 
         public RaiseEventCoroutine(string eventName, ManagedBehaviour invoker, ICoroutineCommand coroutine) : base(eventName, invoker)
         {
@@ -91,7 +92,7 @@ namespace PRIBEVAN.Commands
         {
             // Started on the Game singleton, so the coroutine runs independently of the invoker
             // object.
-            Singleton<Game>.Instance.StartCoroutine(Run(RunAfterCoroutine));
+            _running = Singleton<Game>.Instance.StartCoroutine(Run(RunAfterCoroutine));
         }
 
         public bool IsPaused
@@ -130,14 +131,17 @@ namespace PRIBEVAN.Commands
         }
 
         /// <summary>
-        /// The invoker's StopAllCoroutines only reaches coroutines started on the invoker, and this
-        /// command starts its coroutine on Game.
+        /// Stops the wrapper coroutine that this command started on Game.
         /// </summary>
         public void Cancel()
         {
             _coroutine.Cancel();
             IsPaused = false;
-            _invoker.StopAllCoroutines();
+            if (_running != null)
+            {
+                Singleton<Game>.Instance.StopCoroutine(_running);
+                _running = null;
+            }
         }
     }
 
