@@ -30,15 +30,16 @@ namespace PRIBEVAN.Commands
 			// The start colour is read when the coroutine starts, not when the command is built.
 			Color _prevColor = _targetLight.color;
 			float _totalTime = _time;
+			float _remaining = _time;
 
 			do
 			{
-				_time -= Time.deltaTime;
+				_remaining -= Time.deltaTime;
 
                 // A zero total time sets the colour at once and avoids dividing by zero.
                 if (_totalTime > 0)
                 {
-                    _targetLight.color = Color.Lerp(_prevColor, _color, (_totalTime - _time) / _totalTime);
+                    _targetLight.color = Color.Lerp(_prevColor, _color, (_totalTime - _remaining) / _totalTime);
                 }
                 else
                 {
@@ -47,12 +48,11 @@ namespace PRIBEVAN.Commands
 
                 yield return _endOfFrame;
 			}
-			while (_time > 0f);
+			while (_remaining > 0f);
 
 			PRIBEVAN.Events.MessageManager.GetDispatcherStatic<GoalCompleted>().Dispatch(_behaviour.gameObject, GetType().Name);
 
-			// The time is restored because the loop used up the field, so the command can run
-			// again.
+			// The field keeps the full time, so the command can run again.
 			_time = _totalTime;
 		}
 
