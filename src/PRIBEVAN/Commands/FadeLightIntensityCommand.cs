@@ -31,10 +31,11 @@ namespace PRIBEVAN.Commands
 
 			float _prevLightIntensity = _targetLight.intensity;
 			float _totalTime = _time;
+			float _timeLeft = _totalTime;
 
 			do
 			{
-				_time -= Time.deltaTime;
+				_timeLeft -= Time.deltaTime;
 
                 // A zero or negative time sets the target on the first frame, and the loop runs
                 // once.
@@ -42,7 +43,7 @@ namespace PRIBEVAN.Commands
                 {
                     // Example: total 2s, 0.5s left gives factor 0.75; Mathf.Lerp clamps the
                     // overshoot on the last frame.
-                    _targetLight.intensity = Mathf.Lerp(_prevLightIntensity, _intensity, ((_totalTime - _time) / _totalTime));
+                    _targetLight.intensity = Mathf.Lerp(_prevLightIntensity, _intensity, ((_totalTime - _timeLeft) / _totalTime));
                 }
                 else
                 {
@@ -51,7 +52,7 @@ namespace PRIBEVAN.Commands
 
                 yield return _endOfFrame;
 			}
-			while (_time > 0f);
+			while (_timeLeft > 0f);
 
 			PRIBEVAN.Events.MessageManager.GetDispatcherStatic<GoalCompleted>().Dispatch(_behaviour.gameObject, GetType().Name);
 
