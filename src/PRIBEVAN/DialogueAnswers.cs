@@ -42,6 +42,11 @@ namespace PRIBEVAN
             Singleton<LocalisationService>.Instance.OnLanguageUpdated.AddListener(OnLanguageChanged);
         }
 
+        private void OnDestroy()
+        {
+            Singleton<LocalisationService>.Instance.OnLanguageUpdated.RemoveListener(OnLanguageChanged);
+        }
+
         private void Reset()
         {
             _canvasGroup = GetComponentInParent<CanvasGroup>();
@@ -107,6 +112,7 @@ namespace PRIBEVAN
         
         private void UpdateLanguageSingle(Option option)
         {
+            _singleAnswer.TextBox.isRightToLeftText = LocalisationService.GetLanguage().Equals("Arabic", StringComparison.InvariantCultureIgnoreCase);
             _singleAnswer.TextBox.text = Singleton<DialogueService>.Instance.GetGameData(option.text, option.key);
         }
         
