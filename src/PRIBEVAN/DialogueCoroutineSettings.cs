@@ -69,7 +69,7 @@ namespace PRIBEVAN
                     int edIndex = strings[i].IndexOf("]]");
                     int separator = strings[i].IndexOf("|");
 
-                    if (stIndex != -1 && separator != -1 && edIndex != -1)
+                    if (stIndex != -1 && separator != -1 && edIndex != -1 && separator < edIndex)
                     {
                         nextNodeInfo = strings[i].Substring(separator + 1, edIndex - (separator + 1));
                     }
