@@ -570,9 +570,9 @@ namespace PRIBEVAN
                 {
                     float wait = -1f;
                     try {
-                        // Parses with the current culture. Both Convert attempts fail silently,
+                        // Parses with the invariant culture. Both Convert attempts fail silently,
                         // and the value then stays -1, which is reported below.
-                        wait = (float) System.Convert.ToDouble(tokens[1]);
+                        wait = (float) System.Convert.ToDouble(tokens[1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     catch {
                         //intentionally left blank
@@ -580,7 +580,7 @@ namespace PRIBEVAN
 
                     if (wait <= 0) {
                         try {
-                            wait = System.Convert.ToSingle(tokens[1]);
+                            wait = System.Convert.ToSingle(tokens[1], System.Globalization.CultureInfo.InvariantCulture);
                         }
                         catch {
                             //intentionally left blank
