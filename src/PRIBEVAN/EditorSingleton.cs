@@ -11,7 +11,9 @@ namespace PRIBEVAN
         {
             get
             {
+#if !UNITY_EDITOR
                 Log.Error("Utils", "Editor Singleton class was called from outside of the UnityEditor.");
+#endif
 
                 if (_instance != null)
                 {
