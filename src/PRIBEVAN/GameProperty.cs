@@ -280,6 +280,7 @@ namespace PRIBEVAN {
 				if(!TypeAlias.TryGetType(propertyType, out var typeForAlias)) {
 					// Constructors can throw and fail the static constructor, so this is only a warning. 
 					Log.Warn(Log.Property, $"{name} could not find the type alias: {propertyType}. Using the inferred type instead");
+					typeForAlias = typeFromValue;
 				}
 
 				// A string value for an enum alias is parsed by name. On failure the enum default
@@ -312,9 +313,9 @@ namespace PRIBEVAN {
             if (!IsComparable(other))
                 return false;
             
-            // Compares two boxed values by reference. Two separately boxed equal numbers compare
-            // as unequal unless they are the same object.
-            return Value == other.Value;
+            // Compares two boxed values by their value equality, so separately boxed equal numbers
+            // compare as equal.
+            return object.Equals(Value, other.Value);
         }
 
         // See issue; GE-50
@@ -342,12 +343,12 @@ namespace PRIBEVAN {
 				NiceName = Name;
 	        }
 
-	        Initialise(Name, Value, TypeAliasName);
+	        Initialise(Name, Value, TypeAliasName, NiceName);
         }
 
         public virtual void Process() {
 	        OverrideDeserialisedValue();
-			Initialise(Name, Value, TypeAliasName);
+			Initialise(Name, Value, TypeAliasName, NiceName);
         }
 
         public virtual void PostProcess() {
