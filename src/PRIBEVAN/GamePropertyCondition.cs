@@ -150,8 +150,8 @@ namespace PRIBEVAN
 			NiceName = condition.NiceName;
 
 			// Change is detected by hash code only, so two different values with equal hashes
-			// raise no event, and a null old value throws.
-			if (old.GetHashCode() != Value.GetHashCode())
+			// raise no event; a null value counts as differing from any non-null value.
+			if (old?.GetHashCode() != Value?.GetHashCode())
 			{
 				RaiseValueChanged();
 			}
@@ -200,8 +200,8 @@ namespace PRIBEVAN
 			sb.Append(", Condition: ");
 			sb.Append(OperatorToConditionalString(Operator));
 			sb.Append(", Value: ");
-			// Throws when Value is null, as after the name-only constructor.
-			sb.Append(Value.ToString());
+			// A null Value, as after the name-only constructor, appends nothing.
+			sb.Append(Value?.ToString());
 
 			return sb.ToString();
 		}
