@@ -42,6 +42,7 @@ namespace PRIBEVAN
 
             if (State == GoalState.Running)
             {
+              _state = GoalState.Inactive;
               Run();
             }
           }
