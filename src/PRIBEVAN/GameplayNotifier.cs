@@ -134,9 +134,8 @@ namespace PRIBEVAN
                     break;
                 case DispatchMode.Target:
                     {
-                        // This checks DispatchOnObject even though the message goes to the
-                        // TargetComponent's object, so the field must still be set.
-                        if (_dispatchMessage.DispatchOnObject == null)
+                        // This checks the TargetComponent, since the message goes to its object.
+                        if ((this as ITargetComponent)?.TargetComponent == null)
                         {
                             Log.Error("Messenger", $"Could not raise event ({typeof(TMessage)}) on target object. Since the reference was null", gameObject);
                             break;
