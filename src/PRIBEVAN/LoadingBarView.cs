@@ -70,7 +70,10 @@ namespace PRIBEVAN
 		/// <param name="progress">The amount of progress. 1.0 is 100% complete. It is impossible for this to reach 0.</param>
 		public void Progress(float progress)
 		{
-			_progressBar.SetFill( progress );
+			if(_progressBar)
+			{
+				_progressBar.SetFill( progress );
+			}
 		}
 
 		/// <summary>
