@@ -37,6 +37,7 @@ namespace PRIBEVAN {
 		private Dictionary<string, Dictionary<string, TMP_FontAsset>> _loadedFonts = new Dictionary<string, Dictionary<string, TMP_FontAsset>>();
 
 		private Dictionary<string, LocalisedText> _translations;
+		private HashSet<string> _loadedLanguages = new HashSet<string>();
 		private Dictionary<string, bool> _hasLoadedBundle = new Dictionary<string, bool>();
 		private Dictionary<string, AssetBundle> _languageBundle = new Dictionary<string, AssetBundle>();
 
@@ -301,7 +302,7 @@ namespace PRIBEVAN {
 				_translations = new Dictionary<string, LocalisedText>();
 			}
 
-			return _translations.ContainsKey(language);
+			return _loadedLanguages.Contains(language);
 		}
 
 		public bool CanTranslationBeReloaded(string language)
@@ -377,6 +378,7 @@ namespace PRIBEVAN {
 				}
 				_loadedFonts.Remove(language);
 			}
+			_loadedLanguages.Remove(language);
 			// Runs even when no fonts were cached, so unused assets are released on every call for
 			// a known language.
 			Resources.UnloadUnusedAssets();
@@ -409,11 +411,11 @@ namespace PRIBEVAN {
 			{
 				// Prebuilt loading passes the callback straight to LoadPrebuilt. Full loading runs
 				// as a coroutine, so the callback may fire on a later frame.
-				LocalisationLanguage.LoadPrebuilt(rule, OnTranslationLoaded);
+				LocalisationLanguage.LoadPrebuilt(rule, (translations) => { _loadedLanguages.Add(language); OnTranslationLoaded(translations); });
 			}
 			else
 			{
-				StartCoroutine(LocalisationLanguage.Load(rule, OnTranslationLoaded));
+				StartCoroutine(LocalisationLanguage.Load(rule, (translations) => { _loadedLanguages.Add(language); OnTranslationLoaded(translations); }));
 			}
 			return true;
 		}
