@@ -270,6 +270,7 @@ namespace PRIBEVAN
                 if (!LogOnceIDCounts.ContainsKey(id))
                 {
                     LogOnceIDCounts.Add(id, 1);
+                    UnityEngine.Debug.Log(GetPrefix(category) + message, context);
                 }
                 else
                 {
