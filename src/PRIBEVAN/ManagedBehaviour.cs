@@ -576,22 +576,25 @@ namespace PRIBEVAN
         {
             // While paused, setting IsCoroutineStopped ends the wrapper without advancing the
             // inner coroutine.
-            while (IsCoroutinePaused)
+            while (true)
             {
-                if (IsCoroutineStopped)
+                while (IsCoroutinePaused)
+                {
+                    if (IsCoroutineStopped)
+                    {
+                        yield break;
+                    }
+                    yield return null;
+                }
+
+                if (coroutine.MoveNext())
+                {
+                    yield return coroutine.Current;
+                }
+                else
                 {
                     yield break;
                 }
-                yield return null;
-            }
-
-            if (coroutine.MoveNext())
-            {
-                yield return coroutine.Current;
-            }
-            else
-            {
-                yield break;
             }
         }
 
