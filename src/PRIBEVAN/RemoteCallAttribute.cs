@@ -49,8 +49,8 @@ namespace PRIBEVAN
 
                     for(var i = 0; i < argCount; i++)
                     {
-                        // A null entry in args throws here, since its type is read.
-                        if(!TypeUtil.IsType(args[i].GetType(), pars[i].ParameterType))
+                        // A null entry in args matches any parameter that can hold null.
+                        if(args[i] == null ? (pars[i].ParameterType.IsValueType && Nullable.GetUnderlyingType(pars[i].ParameterType) == null) : !TypeUtil.IsType(args[i].GetType(), pars[i].ParameterType))
                         {
                             next = true;
                             break;
