@@ -249,6 +249,10 @@ public class CoreServicesTests
 
         Run(SceneService.UnloadScene("Art"));
         Assert.False(SceneService.IsSceneLoaded("Art") || SceneManager.GetSceneByName("Art").isLoaded);
+        Run(SceneService.LoadScenes(new[] { "Art" }, s => loaded.Add("again:" + s), () => all += 10));
+        Assert.Equal(new[] { "Art", "Live2D", "again:Art" }, loaded); // earlier callbacks do not run again
+        Assert.Equal(11, all);
+        Run(SceneService.UnloadScene("Art"));
 
         var recorder = new SceneRecorder();
         Run(SceneService.LoadScenesBehaviour(new[] { "Live2D", "Art" }, recorder, recorder));

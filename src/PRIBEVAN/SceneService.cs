@@ -355,11 +355,12 @@ namespace PRIBEVAN
             if (onLoadedAll != null)
             {
                 // The listener is removed before it is added, so repeated calls invoke it only
-                // once; listeners from earlier calls stay attached and run again.
+                // once; it is removed again after the invoke, so it does not run for later calls.
                 _onAllScenesLoaded      = _onAllScenesLoaded           ?? new UnityEvent();
                 _onAllScenesLoaded.RemoveListener(onLoadedAll);
                 _onAllScenesLoaded.AddListener(onLoadedAll);
                 _onAllScenesLoaded.Invoke();
+                _onAllScenesLoaded.RemoveListener(onLoadedAll);
             }
         }
 
@@ -398,6 +399,7 @@ namespace PRIBEVAN
                 _onSceneLoaded.RemoveListener(onLoaded);
                 _onSceneLoaded.AddListener(onLoaded);
                 _onSceneLoaded.Invoke(scene);
+                _onSceneLoaded.RemoveListener(onLoaded);
             }
         }
 
