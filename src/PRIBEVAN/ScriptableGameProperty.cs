@@ -60,8 +60,8 @@ namespace PRIBEVAN
 			scriptable._conditions 				= conditions;
 			scriptable._operators 				= operators;
 			
-			// ConditionsPass reads one operator per condition by index, so fewer operators than
-			// conditions throws there; this only logs and does not stop.
+			// ConditionsPass reads one operator per condition by index; a condition without an
+			// operator only sets the result. This only logs and does not stop.
 			Log.ErrorIf("Property", operators.Count < conditions.Count
 				, $"Not enough operators '{operators.Count}' for conditions '{conditions.Count}' in property '{name}'");
 			scriptable.PreProcess();
@@ -203,7 +203,7 @@ namespace PRIBEVAN
 			for (int index = 0; index < _conditions.Count; index++)
 			{
 				var condition 	= _conditions[index];
-				var op 		= _operators[index];
+				var op 		= index < _operators.Count ? _operators[index] : (LogicGateOperator?)null;
 
 				if (!GlobalProperties.Has(condition.Name))
 				{
