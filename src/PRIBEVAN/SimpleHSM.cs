@@ -132,9 +132,8 @@ namespace PRIBEVAN
                     var next                            = _statesByID[nextStateID];
                     var nextTransition                  = next as ISimpleStateTransition<TStateID>;
                     
-                    // The previous ID must also have a state object; otherwise the lookup throws,
-                    // even when the next state exists.
-                    @currentState                       = _statesByID[previous];
+                    // The previous ID may have no state object, such as a default starting ID.
+                    _statesByID.TryGetValue(previous, out @currentState);
                     var currentTransition               = @currentState as ISimpleStateTransition<TStateID>;
                     
                     // Callback order: old state's Exit(next), ID switch, Exited hook, OnExited,
@@ -150,7 +149,7 @@ namespace PRIBEVAN
                     Entered(nextStateID);
                     nextTransition?.Enter(@currentState);
                     
-                    @currentState.Exited();
+                    @currentState?.Exited();
                     next.Entered();
                     OnEntered?.Invoke(nextStateID);
                 }
