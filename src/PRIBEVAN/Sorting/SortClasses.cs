@@ -8,9 +8,9 @@ namespace PRIBEVAN.Sorting
     {
         public int Compare(Transform transform, Transform other)
         {
-            var diff = transform.position.DistanceSquared(other.position);
-            // Two transforms closer than float.Epsilon compare as equal.
-            if (diff < float.Epsilon) return 0;
+            var diff = transform.position.sqrMagnitude - other.position.sqrMagnitude;
+            // Two transforms whose squared distances from the origin differ by less than float.Epsilon compare as equal.
+            if (Mathf.Abs(diff) < float.Epsilon) return 0;
             return diff < 0 ? -1 : (diff > 0 ? 1 : 0);
         }
     }
@@ -19,9 +19,9 @@ namespace PRIBEVAN.Sorting
     {
         public int Compare(GameObject gameObject, GameObject other)
         {
-            var diff = gameObject.transform.position.DistanceSquared(other.transform.position);
-            // Two objects closer than float.Epsilon compare as equal.
-            if (diff < float.Epsilon) return 0;
+            var diff = gameObject.transform.position.sqrMagnitude - other.transform.position.sqrMagnitude;
+            // Two objects whose squared distances from the origin differ by less than float.Epsilon compare as equal.
+            if (Mathf.Abs(diff) < float.Epsilon) return 0;
             return diff < 0 ? -1 : (diff > 0 ? 1 : 0);
         }
     }
