@@ -59,7 +59,7 @@ namespace PRIBEVAN
 				Texture2D texture = Resources.Load<Texture2D>(resourcePath);
 				if (texture != null)
 				{
-					cache.Add(resourcePath, texture);
+					cache[resourcePath] = texture;
 					return texture;
 				}
 				else
