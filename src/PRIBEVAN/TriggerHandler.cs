@@ -148,7 +148,7 @@ namespace PRIBEVAN
                     // A zero extent is returned as 0 so the division below never runs on zero.
                     if( diagonal == 0 ) return 0; //avoid divide-by-zero (ex: collider has been destroyed)
 
-                    return diagonal / diagonal;
+                    return diagonal / Mathf.Sqrt( diagonal );
                 }
 
                 return 1f;
@@ -213,6 +213,9 @@ namespace PRIBEVAN
 
             foreach( var command in OnStayCommands )
             {
+                if( command == null )
+                    continue;
+
                 for( var i = 0; i < count; i++ )
                 {
                     if( command is ITriggerCommand triggerCommand )
@@ -478,8 +481,7 @@ namespace PRIBEVAN
         {
             foreach( var command in OnEnterCommands )
             {
-                // Null enter commands are skipped here, but the exit and stay loops have no such
-                // check.
+                // Null commands are skipped here, as in the exit and stay loops.
                 if(command == null)
                     continue;
                 
@@ -522,6 +524,9 @@ namespace PRIBEVAN
         {
             foreach( var command in OnExitCommands )
             {
+                if(command == null)
+                    continue;
+
                 if(command is ITriggerCommand triggerCommand)
                 {
                     triggerCommand.Run(go);
