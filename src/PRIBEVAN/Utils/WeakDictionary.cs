@@ -220,12 +220,12 @@ namespace PRIBEVAN.Utils
 
         public void CopyTo(System.Array array, int index)
         {
-            ((ICollection)_objectReferences).CopyTo(array, index);
+            ((ICollection)ObjectReferences).CopyTo(array, index);
         }
 
         public IEnumerator<KeyValuePair<TKey, System.WeakReference>> GetEnumerator()
         {
-            return _objectReferences.GetEnumerator();
+            return ObjectReferences.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
