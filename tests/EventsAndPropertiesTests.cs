@@ -455,19 +455,21 @@ public class EventsAndPropertiesTests
         UnityStandIn.RunFrame();
 
         Notification.Queue("C_Panel", "C_Toast", "First");
-        panel.StartCoroutine(new WaitForNotificationExecutor("notify", 3).Execute(new[] { "notify", "C_Toast", "Second" }));
+        Game.Instance.StartCoroutine(new WaitForNotificationExecutor("notify", 3).Execute(new[] { "notify", "C_Toast", "Second" }));
         Notification.Queue("C_Panel", "C_Toast", "First");
         Assert.True(Notification.IsQueued("C_Panel", "C_ToastNotification", "Second"));
 
         UnityStandIn.RunSeconds(0.3f);
         Assert.Equal(new[] { "appeared:First" }, seen);
         Assert.True(panel.HasActivateNotification);
+        Assert.True(WaitForNotificationExecutor.IsActive); // the dialogue waits while its notification is queued
         UnityStandIn.RunSeconds(0.55f);
         Assert.Equal(new[] { "appeared:First", "completed:C_ToastNotification", "appeared:Second" }, seen);
         UnityStandIn.RunSeconds(0.55f);
         Assert.Equal(4, seen.Count);
         Assert.False(panel.HasActivateNotification);
         Assert.False(Notification.IsQueued("C_Panel", "C_ToastNotification", "Second"));
+        Assert.False(WaitForNotificationExecutor.IsActive);
         Assert.Empty(UnityStandIn.Exceptions);
     }
 

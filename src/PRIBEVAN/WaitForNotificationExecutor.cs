@@ -44,8 +44,8 @@ namespace PRIBEVAN
             
             uiNotificationPanel.QueueNotification(type, text);
 
-            // Waits only one frame even if the notification is still queued.
-            if (uiNotificationPanel.IsQueued(type, text))
+            // Waits until the notification is no longer queued.
+            while (uiNotificationPanel.IsQueued(Notification.GetRuleTypeName(type), text))
             {
                  yield return null;
             }
