@@ -99,6 +99,7 @@ public class SavesTests
         var files = Start();
         SaveManifest.AddSave("one", SaveEntryType.GameSave, "game");
         SaveManifest.AddSave("auto", SaveEntryType.GameAutosave, "autosave");
+        SaveManifest.AddSave("auto_2", SaveEntryType.GameAutosave, "second autosave");
         Assert.Equal("Lebensborn/1_ChapterSave/ch1", SaveManifest.AddSave("ch1", SaveEntryType.ChapterSave, "chapter").ID);
         UnityStandIn.RunFrames(2); // the save file is written on the next frames
         Start(World.PersistentPath);
@@ -107,6 +108,8 @@ public class SavesTests
         Assert.True(SaveManifest.LoadSave("auto", SaveEntryType.GameAutosave, out var auto));
         Assert.True(SaveManifest.LoadSave("ch1", SaveEntryType.ChapterSave, out var chapter));
         Assert.Equal(new[] { "game", "autosave", "chapter" }, new[] { game, auto, chapter });
+        SaveManifest.PruneAutoSaves(); // reads the entries back from their IDs
+        Assert.False(SaveManifest.HasSave("auto_2", SaveEntryType.GameAutosave));
     }
 
     [Fact]

@@ -70,9 +70,8 @@ namespace Partner
         {
             try
             {
-                // Only the first two '_' pieces are read, so anything after a second '_' in the
-                // name is dropped.
-                string[] parts = id.Split('_');
+                // Split on the first '_' only, so any '_' in the name is kept.
+                string[] parts = id.Split(new[] { '_' }, 2);
                 string resourcePathHash = parts[0];
                 string name = parts[1];
 
