@@ -19,6 +19,8 @@ public static class Utils
 		{
 			int bytesToRead = Math.Min(buffer.Length, numBytes);
 			int bytesRead = src.Read(buffer, 0, bytesToRead);
+			if (bytesRead <= 0)
+				break;
 			dst.Write(buffer, 0, bytesRead);
 
 
