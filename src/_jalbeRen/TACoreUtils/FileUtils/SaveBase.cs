@@ -29,8 +29,8 @@ namespace _jalbeRen.TACoreUtils.FileUtils
         protected List<SaveOperation> m_saveOpQueue = new List<SaveOperation>();
         protected Dictionary<string, byte[]> m_loadedData = new Dictionary<string, byte[]>();
         /// <summary>
-        /// Holds the indices of one slot's files per batch, so more than 32 queued files for one
-        /// slot would overflow it.
+        /// Holds the indices of one slot's files per batch; it grows when more files are queued
+        /// than it can hold.
         /// </summary>
         private int[] indices = new int[32];
 
@@ -140,6 +140,8 @@ namespace _jalbeRen.TACoreUtils.FileUtils
                 {
                     var slotStart = m_saveOpQueue[0].slot;
                     int slotFileCount = 0;
+                    if (indices.Length < m_saveOpQueue.Count)
+                        indices = new int[m_saveOpQueue.Count];
                     for (int i = 0; i < m_saveOpQueue.Count; i++)
                     {
                         if (m_saveOpQueue[i].slot == slotStart)
