@@ -67,11 +67,17 @@ namespace _jalbeRen.TACoreUtils.UI
             PersistentSingleton<TAAchievementsManager>.Instance.onUnlockAchievement += DisplayAchivementInfo;
             // Starts hidden until the first unlock arrives.
             displayCanvas.enabled = false;
+            if(taskList.Count > 0)
+            {
+                isShowingDisplay = true;
+                StartCoroutine(taskList.Dequeue());
+            }
         }
 
         private void OnDisable()
         {
             PersistentSingleton<TAAchievementsManager>.Instance.onUnlockAchievement -= DisplayAchivementInfo;
+            isShowingDisplay = false;
         }
     }
 }
