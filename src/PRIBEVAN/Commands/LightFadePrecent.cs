@@ -32,19 +32,20 @@ namespace PRIBEVAN.Commands
         {
             var endOfFrame = new WaitForEndOfFrame();
             float totalTime = _time;
+            float timeLeft = totalTime;
 			// The start fraction is taken as intensity / max, which ignores min; with min 0 and
 			// max 4, intensity 2 gives 0.5.
 			float preValue = _targetObject.intensity;
 
 			do
             {
-                _time -= Time.deltaTime;
+                timeLeft -= Time.deltaTime;
                 
                 if(totalTime > 0)
                 {
                     // The fraction moves linearly from the start fraction to _value and is then
                     // mapped into the min-max range.
-                    _targetObject.intensity = Mathf.Lerp(_minMax.x, _minMax.y, (preValue / _minMax.y) + ((_value - (preValue / _minMax.y)) * Mathf.Clamp01((totalTime - _time) / totalTime)));
+                    _targetObject.intensity = Mathf.Lerp(_minMax.x, _minMax.y, (preValue / _minMax.y) + ((_value - (preValue / _minMax.y)) * Mathf.Clamp01((totalTime - timeLeft) / totalTime)));
                 }
                 else
                 {
@@ -54,7 +55,7 @@ namespace PRIBEVAN.Commands
 				}
 
 				yield return endOfFrame;
-            } while (_time > 0.0f);
+            } while (timeLeft > 0.0f);
 
             _time = totalTime;
 
