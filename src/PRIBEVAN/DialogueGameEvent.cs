@@ -165,6 +165,11 @@ namespace PRIBEVAN
             LocalisationService.Instance.OnLanguageUpdated.AddListener(OnLanguageChanged);
         }
 
+        private void OnDestroy()
+        {
+            LocalisationService.Instance.OnLanguageUpdated.RemoveListener(OnLanguageChanged);
+        }
+
         /// <summary>
         /// Only an exact "Arabic" language name, ignoring case, switches the text component to
         /// right-to-left.

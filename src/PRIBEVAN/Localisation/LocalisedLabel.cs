@@ -36,6 +36,11 @@ namespace PRIBEVAN.Localisation
             LocalisationService.Instance.OnLanguageUpdated.AddListener(OnLanguageUpdated);
         }
 
+        private void OnDestroy()
+        {
+            LocalisationService.Instance.OnLanguageUpdated.RemoveListener(OnLanguageUpdated);
+        }
+
         private void OnLanguageUpdated()
         {
             TextMeshGUI.text = LocalisationService.GetText(LocalisationKey);
