@@ -36,7 +36,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J2_RegisteredObjectsAreFoundByTypeNameCategoryIdAndPredicate()
+    public void RegisteredObjectsAreFoundByTypeNameCategoryIdAndPredicate()
     {
         World.Start();
         var area = Add<AreaTrigger>("HallObject", "{\"_name\":\"Hall\"}", a => { a.gameObject.AddComponent<BoxCollider>(); a.Setup(); });
@@ -65,7 +65,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J2_SingletonAndNameRegistersKeepTheFirstAndRefuseAnEmptyName()
+    public void SingletonAndNameRegistersKeepTheFirstAndRefuseAnEmptyName()
     {
         World.Start();
         var errors = CatchErrors();
@@ -83,7 +83,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J3_PauseStopsTimeAndAudioAndResumeRestoresTheScaleItHad()
+    public void PauseStopsTimeAndAudioAndResumeRestoresTheScaleItHad()
     {
         World.Start();
         var fabric = new GameObject("Fabric").AddComponent<Fabric.EventManager>();
@@ -102,7 +102,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J3_ApplicationPauseAndFocusPauseAndResume()
+    public void ApplicationPauseAndFocusPauseAndResume()
     {
         World.Start();
         UnityStandIn.SendApplicationPause(true);
@@ -131,7 +131,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J4_VersionsAreReadFromGameInfo()
+    public void VersionsAreReadFromGameInfo()
     {
         World.Start();
         ForgetVersions();
@@ -141,7 +141,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J4_BrokenGameInfoGivesZeroAndMissingGameInfoThrows()
+    public void BrokenGameInfoGivesZeroAndMissingGameInfoThrows()
     {
         World.Reset();
         ForgetVersions();
@@ -176,7 +176,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J5_CloseGameSessionResetsBehavioursUnloadsScenesAndPrunesRegisters()
+    public void CloseGameSessionResetsBehavioursUnloadsScenesAndPrunesRegisters()
     {
         StartWithScenes("Art");
         SceneService.Instance.StartCoroutine(SceneService.LoadScene("Art"));
@@ -216,7 +216,7 @@ public class CoreServicesTests
     static IEnumerator Then(IEnumerator routine, Action end) { yield return routine; end(); }
 
     [Fact]
-    public void J6_SceneRootLoadsItsDependenciesThenRaisesLoadComplete()
+    public void SceneRootLoadsItsDependenciesThenRaisesLoadComplete()
     {
         StartWithScenes("Town", "Art", "Live2D");
         string completed = null;
@@ -236,7 +236,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J6_SceneServiceLoadsEachSceneOnceAndUnloadsIt()
+    public void SceneServiceLoadsEachSceneOnceAndUnloadsIt()
     {
         StartWithScenes("Art", "Live2D");
         var loaded = new List<string>();
@@ -267,7 +267,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J7_LoadingBarGoesFromZeroToOneAsTasksCompleteThenTheViewFinishes()
+    public void LoadingBarGoesFromZeroToOneAsTasksCompleteThenTheViewFinishes()
     {
         World.Start();
         var image = new GameObject("Bar").AddComponent<UnityEngine.UI.Image>();
@@ -297,7 +297,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J7_LoadingBarTakesItsTierFromTheFillAndRefusesValuesOutsideZeroToOne()
+    public void LoadingBarTakesItsTierFromTheFillAndRefusesValuesOutsideZeroToOne()
     {
         World.Start();
         var errors = CatchErrors();
@@ -330,7 +330,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J7_EmptySequenceWaitsForTasksAndASecondStartIsRefused()
+    public void EmptySequenceWaitsForTasksAndASecondStartIsRefused()
     {
         World.Start();
         var errors = CatchErrors();
@@ -362,7 +362,7 @@ public class CoreServicesTests
     public class Director : SimpleFSMSingleton<Director, Mode> { }
 
     [Fact]
-    public void J8_FiniteStateMachinesChangeStateAndFireEnterAndExit()
+    public void FiniteStateMachinesChangeStateAndFireEnterAndExit()
     {
         World.Start();
         var walker = Add<Walker>("Walker");
@@ -401,7 +401,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J8_HierarchicalStateMachineRunsItsChildStatesAndRefusesAnUnknownOne()
+    public void HierarchicalStateMachineRunsItsChildStatesAndRefusesAnUnknownOne()
     {
         World.Start();
         var errors = CatchErrors();
@@ -429,7 +429,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J9_ObjectPoolHandsOutFreedObjectsFirstAndGrowsWhenEmpty()
+    public void ObjectPoolHandsOutFreedObjectsFirstAndGrowsWhenEmpty()
     {
         var pool = new ObjectPool<Bullet>(2);
         var a = pool.Get();
@@ -450,7 +450,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J10_AliasesAreReadFromTheirListsAndAnUnknownOneIsNotFound()
+    public void AliasesAreReadFromTheirListsAndAnUnknownOneIsNotFound()
     {
         World.Start();
         Assert.True(TypeAlias.TryGetType("INT", out var type));
@@ -469,7 +469,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J11_DefaultQualityIsTheFirstQualityRule()
+    public void DefaultQualityIsTheFirstQualityRule()
     {
         World.Start();
         Assert.True(GameRules<FrameworkRules>.Contains<IQualitySetting>("High"));
@@ -483,7 +483,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J12_LogReportsErrorsOnceAndFiltersByVerbosity()
+    public void LogReportsErrorsOnceAndFiltersByVerbosity()
     {
         World.Reset();
         var logs = new List<string>();
@@ -506,7 +506,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J12_TextPathAndFileHelpers()
+    public void TextPathAndFileHelpers()
     {
         World.Reset();
         var text = "Grüße, " + new string('a', 500);
@@ -527,7 +527,7 @@ public class CoreServicesTests
     }
 
     [Fact]
-    public void J12_PriorityQueueAndComparersOrderHighestFirst()
+    public void PriorityQueueAndComparersOrderHighestFirst()
     {
         var low = new Job { Priority = 1, Name = "b" };
         var high = new Job { Priority = 5, Name = "c" };

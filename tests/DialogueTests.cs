@@ -91,7 +91,7 @@ public class DialogueTests
         Assert.Contains("Hills", Dialogue.Instance.GetVisitedNodeNames());
         Assert.DoesNotContain("Harbour", Dialogue.Instance.GetVisitedNodeNames());
 
-        // J29: the run's statistics count the visited nodes by colour.
+        // The run's statistics count the visited nodes by colour.
         Dictionary<string, int> amounts;
         int trees;
         Assert.True(Dialogue.Instance.TryGetStatistics("Example", out amounts, out trees));

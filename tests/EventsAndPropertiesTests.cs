@@ -13,7 +13,7 @@ using PRIBEVAN.Storage;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area C: messages, game properties, rule sets, game events, notifications, gameplay.</summary>
+/// <summary>Messages, game properties, rule sets, game events, notifications, gameplay.</summary>
 public class EventsAndPropertiesTests
 {
     /// <summary>A receiver of every kind of message, recording what reached it.</summary>
@@ -76,10 +76,10 @@ public class EventsAndPropertiesTests
 
     static void Clear(params Receiver[] receivers) { foreach (var r in receivers) r.Got.Clear(); }
 
-    // ---------------------------------------------------------------- J13 messages
+    // ---------------------------------------------------------------- messages
 
     [Fact]
-    public void J13_MessagesReachTheReceiversEachDispatchModeNamesAndNoOthers()
+    public void MessagesReachTheReceiversEachDispatchModeNamesAndNoOthers()
     {
         Start();
         var root = Add<Receiver>("Root");
@@ -141,7 +141,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J13_DispatchToAMissingParentGroupOrSceneRootSendsNothingAndLogs()
+    public void DispatchToAMissingParentGroupOrSceneRootSendsNothingAndLogs()
     {
         Start();
         var top = Add<Receiver>("Top");
@@ -158,10 +158,10 @@ public class EventsAndPropertiesTests
         Assert.Contains(Errors, e => e.Contains("Group does not exist for: NoSuchGroup"));
     }
 
-    // ---------------------------------------------------------------- J14 properties
+    // ---------------------------------------------------------------- properties
 
     [Fact]
-    public void J14_PropertiesSetGetAddToggleAndTellListenersOnlyOnChange()
+    public void PropertiesSetGetAddToggleAndTellListenersOnlyOnChange()
     {
         Start();
         var changes = new List<string>();
@@ -187,7 +187,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J14_TypeMismatchAndReadOnlyAreRefusedUnlessForced()
+    public void TypeMismatchAndReadOnlyAreRefusedUnlessForced()
     {
         Start();
         int told = 0;
@@ -207,7 +207,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J14_EvaluateAppliesEachOperatorAndParseReadsPercentages()
+    public void EvaluateAppliesEachOperatorAndParseReadsPercentages()
     {
         Start();
         GlobalProperties.Set("C_Score", 5);
@@ -238,7 +238,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J14_AddInternalAddsTheValueToAnInternalProperty()
+    public void AddInternalAddsTheValueToAnInternalProperty()
     {
         Start();
         InternalProperties.AddInternal("Visits", 2);
@@ -251,7 +251,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J14_ScriptablePropertyDerivesItsValueFromItsConditions()
+    public void ScriptablePropertyDerivesItsValueFromItsConditions()
     {
         Start();
         Assert.False(Prop<bool>("C_Rich"));
@@ -262,10 +262,10 @@ public class EventsAndPropertiesTests
         Assert.Empty(Errors);
     }
 
-    // ---------------------------------------------------------------- J15 rule sets
+    // ---------------------------------------------------------------- rule sets
 
     [Fact]
-    public void J15_RulesLoadAtTheStartAndPropertiesSaveToThePersistentPathAndLoadBack()
+    public void RulesLoadAtTheStartAndPropertiesSaveToThePersistentPathAndLoadBack()
     {
         Start();
         var reward = GameRules<FrameworkRules>.Get<IGameEvent>("C_Reward");
@@ -294,7 +294,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J15_RulesRefuseToSaveToResourcesAtRuntimeAndSkipDontSaveRules()
+    public void RulesRefuseToSaveToResourcesAtRuntimeAndSkipDontSaveRules()
     {
         Start();
         var toResources = new RuleDatasetDefinition();
@@ -308,10 +308,10 @@ public class EventsAndPropertiesTests
         Assert.NotNull(GameRules<FrameworkRules>.Get<IGameEvent>("C_Nope", true));
     }
 
-    // ---------------------------------------------------------------- J16 game events
+    // ---------------------------------------------------------------- game events
 
     [Fact]
-    public void J16_FiredEventChangesPropertiesRunsGoalsFiresChildrenThenDelayedChildAndTellsObserversAndHandlers()
+    public void FiredEventChangesPropertiesRunsGoalsFiresChildrenThenDelayedChildAndTellsObserversAndHandlers()
     {
         Start();
         var invoker = Add<GoalCompletedNotifier>("Invoker", "{\"_dispatchMessage\":{\"DispatchTo\":1}}");
@@ -344,7 +344,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J16_OneShotAndRestrictionsRefuseAndAnUnknownNameIsRefused()
+    public void OneShotAndRestrictionsRefuseAndAnUnknownNameIsRefused()
     {
         Start();
         GameEventService.Fire("C_Once", null);
@@ -367,7 +367,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J16_ADelayedEventThatNeedsNoInvokerFiresAfterItsDelay()
+    public void ADelayedEventThatNeedsNoInvokerFiresAfterItsDelay()
     {
         Start();
         GameEventService.Fire("C_Timed", null);
@@ -378,7 +378,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J16_FireAsapQueuesUntilTheEventCanFireAndTypeTriggersFireOneShotsWhenTheirConditionPasses()
+    public void FireAsapQueuesUntilTheEventCanFireAndTypeTriggersFireOneShotsWhenTheirConditionPasses()
     {
         Start();
         var fired = new List<string>();
@@ -403,10 +403,10 @@ public class EventsAndPropertiesTests
         Assert.Empty(UnityStandIn.Exceptions);
     }
 
-    // ---------------------------------------------------------------- J17 property handlers
+    // ---------------------------------------------------------------- property handlers
 
     [Fact]
-    public void J17_PropertyChangedHandlerRunsOnAChangeThatPassesItsConditionOrOnEveryChangeWithout()
+    public void PropertyChangedHandlerRunsOnAChangeThatPassesItsConditionOrOnEveryChangeWithout()
     {
         Start();
         var handler = Add<PropertyChangedHandler>("Handler",
@@ -431,7 +431,7 @@ public class EventsAndPropertiesTests
         Assert.Equal(new[] { "False", "True", "False" }, flags); // the first matches the state at the start
     }
 
-    // ---------------------------------------------------------------- J18 notifications
+    // ---------------------------------------------------------------- notifications
 
     static ModalPanel Panel()
     {
@@ -445,7 +445,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J18_NotificationsQueuedOnOnePanelShowOneAfterTheOther()
+    public void NotificationsQueuedOnOnePanelShowOneAfterTheOther()
     {
         Start();
         var panel = Panel();
@@ -474,7 +474,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J18_TryCancelEndsTheShowingNotificationAndAnUnknownPanelOrConfigIsDropped()
+    public void TryCancelEndsTheShowingNotificationAndAnUnknownPanelOrConfigIsDropped()
     {
         Start();
         var panel = Panel();
@@ -497,10 +497,10 @@ public class EventsAndPropertiesTests
         Assert.Equal(3, Errors.Count(e => e.Contains("NoPanel") || e.Contains("C_NothingNotification")));
     }
 
-    // ---------------------------------------------------------------- J19 gameplay
+    // ---------------------------------------------------------------- gameplay
 
     [Fact]
-    public void J19_GameplayRunsPausesResumesCancelsAndCompletes()
+    public void GameplayRunsPausesResumesCancelsAndCompletes()
     {
         Start();
         var step = Add<GoalCompletedNotifier>("Step", "{\"_duration\":0.5}");
@@ -528,7 +528,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J19_GameplayNotifierSendsItsMessageToTheTargetOfEachMode()
+    public void GameplayNotifierSendsItsMessageToTheTargetOfEachMode()
     {
         Start();
         var player = Add<Receiver>("Player");
@@ -564,7 +564,7 @@ public class EventsAndPropertiesTests
     }
 
     [Fact]
-    public void J19_GameplayNotifierWithoutItsTargetLogsAndSendsNothing()
+    public void GameplayNotifierWithoutItsTargetLogsAndSendsNothing()
     {
         Start();
         var receiver = Add<Receiver>("Receiver");
