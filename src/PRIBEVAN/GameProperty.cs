@@ -318,7 +318,7 @@ namespace PRIBEVAN {
             return object.Equals(Value, other.Value);
         }
 
-        // See issue; GE-50
+        // Deserialised numbers come back as double or long; they are stored as float and int.
         protected void OverrideDeserialisedValue() {
             if (Value != null) {
                 if (Value.GetType() == typeof(double)) {
@@ -336,7 +336,6 @@ namespace PRIBEVAN {
         /// alias name, so a loaded property ends up in the same state as one that was constructed.
         /// </summary>
         public virtual void PreProcess() {
-	        // See issue; GE-50
 	        OverrideDeserialisedValue();
 
 	        if(string.IsNullOrEmpty(NiceName)) {
@@ -972,7 +971,6 @@ namespace PRIBEVAN {
 				return UpdateInternal(value, type);
 	        }
 
-	        // See issue; GE-50
 	        if (type.IsEnum) {
 				return UpdateInternal(value, type);
 	        }
