@@ -45,7 +45,7 @@ namespace PRIBEVAN
             uiNotificationPanel.QueueNotification(type, text);
 
             // Waits until the notification is no longer queued.
-            while (uiNotificationPanel.IsQueued(Notification.GetRuleTypeName(type), text))
+            while (uiNotificationPanel.IsQueued(type, text))
             {
                  yield return null;
             }

@@ -142,8 +142,13 @@ namespace PRIBEVAN.Notifications
 			return IsQueued( notificationType.Name, notificationRule );
 		}
 
+		/// <summary>
+		/// The type name is normalised as in QueueNotification, so "Reward" finds a queued
+		/// "RewardNotification".
+		/// </summary>
 		public bool IsQueued( string notificationType, string notificationRule )
 		{
+			notificationType = Notification.GetRuleTypeName( notificationType );
 			// Copies the queue so it can be scanned without dequeuing.
 			List<ModalNotification> allQueued = Notifications.ToList();
 			if( next != null
