@@ -407,15 +407,16 @@ namespace PRIBEVAN {
 			}
 
 			var rule = FrameworkRules.Get<ILocalisationLanguage>(language);
+			System.Action<List<LocalisedText>> onLoaded = (translations) => { _loadedLanguages.Add(language); OnTranslationLoaded(translations); };
 			if(minimal)
 			{
 				// Prebuilt loading passes the callback straight to LoadPrebuilt. Full loading runs
 				// as a coroutine, so the callback may fire on a later frame.
-				LocalisationLanguage.LoadPrebuilt(rule, (translations) => { _loadedLanguages.Add(language); OnTranslationLoaded(translations); });
+				LocalisationLanguage.LoadPrebuilt(rule, onLoaded);
 			}
 			else
 			{
-				StartCoroutine(LocalisationLanguage.Load(rule, (translations) => { _loadedLanguages.Add(language); OnTranslationLoaded(translations); }));
+				StartCoroutine(LocalisationLanguage.Load(rule, onLoaded));
 			}
 			return true;
 		}
