@@ -30,16 +30,16 @@ namespace PRIBEVAN.Commands
 			// The start colour is read when the coroutine starts, not when the command is built.
 			Color _prevColor = _targetLight.color;
 			float _totalTime = _time;
-			float _remaining = _time;
+			float _timeLeft = _time;
 
 			do
 			{
-				_remaining -= Time.deltaTime;
+				_timeLeft -= Time.deltaTime;
 
                 // A zero total time sets the colour at once and avoids dividing by zero.
                 if (_totalTime > 0)
                 {
-                    _targetLight.color = Color.Lerp(_prevColor, _color, (_totalTime - _remaining) / _totalTime);
+                    _targetLight.color = Color.Lerp(_prevColor, _color, (_totalTime - _timeLeft) / _totalTime);
                 }
                 else
                 {
@@ -48,12 +48,9 @@ namespace PRIBEVAN.Commands
 
                 yield return _endOfFrame;
 			}
-			while (_remaining > 0f);
+			while (_timeLeft > 0f);
 
 			PRIBEVAN.Events.MessageManager.GetDispatcherStatic<GoalCompleted>().Dispatch(_behaviour.gameObject, GetType().Name);
-
-			// The field keeps the full time, so the command can run again.
-			_time = _totalTime;
 		}
 
 		protected override void RunInternal()

@@ -55,9 +55,6 @@ namespace PRIBEVAN.Commands
 			while (_timeLeft > 0f);
 
 			PRIBEVAN.Events.MessageManager.GetDispatcherStatic<GoalCompleted>().Dispatch(_behaviour.gameObject, GetType().Name);
-
-			// The time is restored so the command can run again with the same duration.
-			_time = _totalTime;
 		}
 
 		protected override void RunInternal()

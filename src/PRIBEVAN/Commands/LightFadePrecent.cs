@@ -57,8 +57,6 @@ namespace PRIBEVAN.Commands
 				yield return endOfFrame;
             } while (timeLeft > 0.0f);
 
-            _time = totalTime;
-
 			PRIBEVAN.Events.MessageManager.GetDispatcherStatic<GoalCompleted>().Dispatch(_behaviour.gameObject, GetType().Name);
 		}
 
