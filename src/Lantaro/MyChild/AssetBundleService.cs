@@ -353,7 +353,6 @@ namespace Lantaro.MyChild
         /// <returns></returns>
         private IEnumerator DownloadBundleInternal(string bundleName, string bundleHash)
         {
-            bool foundPreviouslyLoadedAssetBundle = false;
             if (_loadedAssetBundles == null)
             {
                 _loadedAssetBundles = new Dictionary<string, KeyValuePair<string, AssetBundle>>();
@@ -366,8 +365,6 @@ namespace Lantaro.MyChild
                 // catches a Unity object that has been destroyed.
                 if (!bundle.Equals(default(KeyValuePair<string, AssetBundle>)) && !string.IsNullOrEmpty(bundle.Key) && !bundle.Value.Equals(null))
                 {
-                    foundPreviouslyLoadedAssetBundle = true;
-
                     // We don't need to download the asset bundle as it's already downloaded
                     if (bundle.Key == bundleHash)
                     {
@@ -408,21 +405,9 @@ namespace Lantaro.MyChild
                 yield break;
             }
 
-            // The older version was unloaded before the request; here its stale entry is dropped.
-            if (foundPreviouslyLoadedAssetBundle)
-            {
-                KeyValuePair<string, AssetBundle> assetBundle = _loadedAssetBundles[bundleName];
-                _loadedAssetBundles.Remove(bundleName);
-
-                if (assetBundle.Value != null)
-                {
-                    assetBundle.Value.Unload(false);
-                }
-            }
-
             DownloadFilesCurrent++;
             // Stored with the hash it was requested with, which is what the same-hash check above
-            // compares against.
+            // compares against; it replaces the entry of an older version, unloaded before the request.
             _loadedAssetBundles[bundleName] = new KeyValuePair<string, AssetBundle>(bundleHash, loadedAssetBundle);
 
             StoreBundleHash(bundleName, bundleHash);
