@@ -201,6 +201,13 @@ public class EventsAndPropertiesTests
         Assert.Equal(0, told);
         Assert.Equal(3, Errors.Count);
 
+        // an explicit force of false still respects the lock
+        GlobalProperties.Set("C_Locked", 5, false);
+        GlobalProperties.Set(new GameProperty("C_Locked", 6), false);
+        GlobalProperties.Add(new GameProperty("C_Locked", 6), false);
+        Assert.Equal(1, Prop<int>("C_Locked"));
+        Assert.Equal(0, told);
+
         GlobalProperties.Set("C_Locked", 5, true);
         Assert.Equal(5, Prop<int>("C_Locked"));
         Assert.Equal(1, told);

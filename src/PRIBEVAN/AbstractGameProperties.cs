@@ -425,7 +425,7 @@ namespace PRIBEVAN
         /// <param name="force">Force value assignment if its currently locked</param>
         public static void Add(IGameProperty other, bool force)
         {
-            Instance.AddValue(other, force: true);
+            Instance.AddValue(other, force: force);
         }
 
         public static void Add(IGameProperty other)
@@ -516,7 +516,7 @@ namespace PRIBEVAN
         /// <param name="force">Force value assignment if its currently locked</param>
         public static void Set(IGameProperty other, bool force)
         {
-            Instance.SetValue(other, force: true);
+            Instance.SetValue(other, force: force);
         }
 
         public static void Set(IGameProperty other)
@@ -526,12 +526,12 @@ namespace PRIBEVAN
 
         public static void Set<T>(string name, string niceName, T value, bool force)
         {
-            Instance.SetValue(name, niceName, value, force: true);
+            Instance.SetValue(name, niceName, value, force: force);
         }
 
         public static void Set<T>(string name, T value, bool force)
         {
-            Instance.SetValue(name, value, force: true);
+            Instance.SetValue(name, value, force: force);
         }
 
         public static void Set<T>(string name, T value)
