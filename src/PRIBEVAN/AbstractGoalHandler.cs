@@ -201,7 +201,10 @@ namespace PRIBEVAN
             {
                 // Quick fix for children
                 goal = gameObject.GetComponentInDirectChildren<TGoal>();
-                AddGoal(goal, aggregationMode);
+                if(goal != null)
+                {
+                    AddGoal(goal, aggregationMode);
+                }
             }
 
             if(goal == null)
