@@ -298,6 +298,10 @@ public class EventsAndPropertiesTests
 
         Assert.True(GlobalProperties.Instance.LoadAllRules());
         Assert.Equal(0, Prop<int>("C_Score"));
+
+        // names asked for after the cache was dropped come from the reload
+        GlobalProperties.Instance.Clear();
+        Assert.Contains("C_Score", GlobalProperties.Instance.GetLoadedNames(typeof(GameProperty)));
     }
 
     [Fact]

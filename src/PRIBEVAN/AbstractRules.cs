@@ -199,11 +199,11 @@ namespace PRIBEVAN
         }
 
         /// <summary>
-        /// Throws if the cache returns null, because the result is used without a check.
+        /// A cache miss starts a reload and returns null, so the cache is asked again after it.
         /// </summary>
         public string[] GetLoadedNames(Type type)
         {
-            var collection = LoadRulesFromCache(type) as IStorageCollection;
+            var collection = (LoadRulesFromCache(type) ?? LoadRulesFromCache(type)) as IStorageCollection;
 
             return collection.GetNames();
         }
