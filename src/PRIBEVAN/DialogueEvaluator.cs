@@ -104,11 +104,10 @@ namespace PRIBEVAN {
         }
 
         /// <summary>
-        /// Returns true only when a rule is given and the subject fails to match it. willThrow is
-        /// not read.
+        /// Returns true when no rule is given or the subject matches it. willThrow is not read.
         /// </summary>
         public bool SupportsSubject(string subjectID, string regexRule, bool willThrow = true) {
-            return !String.IsNullOrEmpty(regexRule) && !System.Text.RegularExpressions.Regex.IsMatch(subjectID, regexRule);
+            return String.IsNullOrEmpty(regexRule) || System.Text.RegularExpressions.Regex.IsMatch(subjectID, regexRule);
         }
 
         /// <summary>
