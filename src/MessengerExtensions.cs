@@ -197,8 +197,8 @@ public static class MessengerExtensions
 	#endregion
 
 	/// <summary>
-	/// Picks the origin object for mode-based dispatch: this component's own object, or one of the
-	/// fixed objects held by Game.
+	/// Picks the origin object for mode-based dispatch: this component's own object, the object its
+	/// IDispatchTarget names, or one of the fixed objects held by Game.
 	/// </summary>
 	public static void DispatchTargetted<TMessage>(this Component component, DispatchMode mode, DispatchTargetting target, params object[] args) where TMessage : class, IMessageDispatcher, new()
 	{
@@ -210,9 +210,9 @@ public static class MessengerExtensions
 				self.Dispatch<TMessage>(mode, args);
 				break;
 			case DispatchTargetting.SpecificGameObject:
-				if (component is IDispatchTarget)
+				if (component is IDispatchTarget dispatchTarget)
 				{
-					self.Dispatch<TMessage>(mode, args);
+					dispatchTarget.GetDispatchTarget().Dispatch<TMessage>(mode, args);
 				}
 				else
 				{
