@@ -28,6 +28,13 @@ public class EventsAndPropertiesTests
         public void GoalCompleted(string goalName) { Got.Add("goal:" + goalName); }
     }
 
+    /// <summary>A component that names another object to dispatch from.</summary>
+    public class Pointer : MonoBehaviour, IDispatchTarget
+    {
+        public GameObject Target;
+        public GameObject GetDispatchTarget() { return Target; }
+    }
+
     static readonly List<string> Errors = new List<string>();
 
     static void Start()
@@ -121,6 +128,22 @@ public class EventsAndPropertiesTests
             self.DispatchTargetted<EventFired>(DispatchMode.Self, target, "Ping");
             Assert.Equal(new[] { target == DispatchTargetting.Player ? "Other" : target == DispatchTargetting.UICamera ? "UI" : "World" }, Names(all));
         }
+        Clear(all);
+        var pointer = bare.AddComponent<Pointer>();
+        pointer.Target = sibling.gameObject;
+        pointer.DispatchTargetted<EventFired>(DispatchMode.Self, DispatchTargetting.SpecificGameObject, "Ping");
+        Assert.Equal(new[] { "Sibling" }, Names(all));
+
+        // a group added under another group takes more objects later and receives its messages
+        child.AddToDispatchGroup("C_Level");
+        self.AddToDispatchGroup("C_Level", "C_Squad");
+        sibling.AddToDispatchGroup("C_Level", "C_Squad");
+        Clear(all);
+        root.DispatchToGroup<EventFired>("C_Squad", "Ping");
+        Assert.Equal(new[] { "Self", "Sibling" }, Names(all));
+        Assert.Same(MessageManager.Instance["C_Level"], MessageManager.Instance["C_Squad"].Parent);
+        Assert.Single(Errors, e => e.Contains("named 'C_Squad'"));
+        Errors.Clear();
 
         Clear(all);
         Message.Broadcast(ExampleSimpleMessage.Jump);

@@ -69,17 +69,16 @@ namespace PRIBEVAN.Events
                         $"Tried to add event dispatch group but it was already existed on a different parent. Event groups must be globally unique: {name}");
                     return group;
                 }
+
+                group.AddToDispatchGroup(gameObjects);
             }
             else
             {
-                //Create the group
-                group = new MessageDispatchGroup(Parent, name);
-                // Registration in the global name map goes through Parent.AddDispatchGroup, which
-                // also adds the objects to the group it registers there.
+                // The group is created and registered in the global name map through
+                // Parent.AddDispatchGroup, which also adds the objects to it, then parented here.
+                group = Parent.AddDispatchGroup(name, gameObjects);
+                ((MessageDispatchGroup)group).Parent = this;
                 _childGroups.Add(group);
-
-                //Use the parent to register it
-                Parent.AddDispatchGroup(name, gameObjects);
             }
 
             // The objects are added to this group as well as to the named group.
