@@ -359,7 +359,12 @@ public class CoreServicesTests
         protected override void Exited(Mode state) { Calls.Add("exit " + state); }
     }
 
-    public class Director : SimpleFSMSingleton<Director, Mode> { }
+    public class Director : SimpleFSMSingleton<Director, Mode>
+    {
+        public List<string> Calls = new List<string>();
+        protected override void Entered(Mode state) { Calls.Add("enter " + state); }
+        protected override void Exited(Mode state) { Calls.Add("exit " + state); }
+    }
 
     [Fact]
     public void FiniteStateMachinesChangeStateAndFireEnterAndExit()
@@ -374,7 +379,7 @@ public class CoreServicesTests
         walker.State = Mode.Idle;
         walker.SetState(Mode.Walk);
         walker.State = Mode.Run;
-        Assert.Equal(new[] { "enter Walk", "exit Idle", "enter Run", "exit Walk" }, walker.Calls);
+        Assert.Equal(new[] { "exit Idle", "enter Walk", "exit Walk", "enter Run" }, walker.Calls);
         Assert.Equal(new[] { "exited Idle", "entered Walk", "exited Walk", "entered Run" }, events);
 
         Add<Director>("Director");
@@ -382,6 +387,7 @@ public class CoreServicesTests
         Director.Instance.OnEntered += s => entered = s;
         Director.Instance.SetState(Mode.Walk);
         Assert.Equal(Mode.Walk, entered);
+        Assert.Equal(new[] { "exit Idle", "enter Walk" }, Director.Instance.Calls);
         Assert.True(Director.Instance.Equals(Mode.Walk));
     }
 

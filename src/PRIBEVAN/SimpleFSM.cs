@@ -33,10 +33,10 @@ namespace PRIBEVAN
                 
                 var previous    = _state;
                 _state = value;
-                // The virtual Entered runs before Exited, but the public OnExited event is raised
+                // The old state's Exited runs before the new state's Entered, as OnExited is raised
                 // before OnEntered.
-                Entered(_state);
                 Exited(previous);
+                Entered(_state);
             
                 OnExited?.Invoke(previous);
                 

@@ -34,10 +34,10 @@ public abstract class SimpleFSMSingleton<TSingleton, TState> : Singleton<TSingle
                 
                 var previous    = _state;
                 _state = value;
-                // Virtual Entered runs before Exited, while the events fire OnExited first and
-                // then OnEntered.
-                Entered(_state);
+                // The old state's Exited runs before the new state's Entered, as OnExited is raised
+                // before OnEntered.
                 Exited(previous);
+                Entered(_state);
             
                 OnExited?.Invoke(previous);
                 
