@@ -99,5 +99,15 @@ public class DialogueTests
         Assert.Equal(1, amounts["Blue"]);
         Assert.Equal(1, amounts["Green"]);
         Assert.Empty(UnityStandIn.Exceptions);
+
+        // a destroyed panel is no longer shown when the next dialogue starts
+        var panelObject = text.gameObject;
+        Object.Destroy(Game.Find<AbstractDialoguePanel>());
+        UnityStandIn.RunFrame();
+        panelObject.SetActive(false);
+        GameEventService.Fire("E_ExampleDialogue", null);
+        Assert.True(UnityStandIn.RunUntil(() => events.Count == 4, 600));
+        Assert.False(panelObject.activeSelf);
+        Assert.Empty(UnityStandIn.Exceptions);
     }
 }

@@ -66,6 +66,18 @@ namespace PRIBEVAN
 			base.OnGameLoaded();
 		}
 
+		private void OnDestroy()
+		{
+			// The dialogue service outlives the panel, so the listeners added at game load go with it.
+			if (Singleton<DialogueService>.HasInstance(false))
+			{
+				Singleton<DialogueService>.Instance.DeregisterForStart(OnDialogueStart);
+				Singleton<DialogueService>.Instance.DeregisterForChatOptions(OnDialogueChatOptions);
+				Singleton<DialogueService>.Instance.DeregisterForOptionlessChat(OnDialogueOptionlessChat);
+				Singleton<DialogueService>.Instance.DeregisterForComplete(OnDialogueComplete);
+			}
+		}
+
 		#region Dialogue
 
 		protected virtual void OnDialogueStart()
