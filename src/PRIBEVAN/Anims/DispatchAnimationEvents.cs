@@ -202,13 +202,13 @@ namespace PRIBEVAN.Anims
 				_endPoint   = 0f;
 			}
 
-			// The end point is 0 when backwards, so normalizedTime below 0 counts as running and 0
-			// or more as complete.
-			if( stateInfo.normalizedTime < _endPoint )
+			// The end point is 0 when backwards, so normalizedTime above 0 counts as running and 0
+			// or less as complete.
+			if( IsRunningForwards() ? stateInfo.normalizedTime < _endPoint : stateInfo.normalizedTime > _endPoint )
 			{
 				OnRun();
 			}
-			else if( stateInfo.normalizedTime >= _endPoint )
+			else
 			{
 				OnComplete();
 			}
