@@ -226,6 +226,11 @@ public class CoreServicesTests
         Assert.True(UnityStandIn.RunUntil(() => completed != null, 300));
         Assert.Equal("Town:TrueTrue", completed);
         Assert.Same(root, Game.Find<AbstractSceneRoot>("Town"));
+
+        // a root with no dependencies completes as soon as it starts
+        Add<SceneRoot>("Lobby", "{\"_sceneName\":\"Lobby\"}").RegisterOnLoadComplete(name => completed = name);
+        UnityStandIn.RunFrame();
+        Assert.Equal("Lobby", completed);
     }
 
     public class SceneRecorder : ISceneLoadBehaviour, ISceneLoadAllBehaviour

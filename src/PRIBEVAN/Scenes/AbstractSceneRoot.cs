@@ -65,11 +65,7 @@ namespace PRIBEVAN.Scenes
         [SerializeField][Scene]
         private List<string> SceneAdjacency;
 
-        /// <summary>
-        /// This list is static and shared by every scene root. Each root's OnAwake replaces it,
-        /// which drops behaviours added by roots that woke earlier.
-        /// </summary>
-        private static List<IPostProcessSceneBehaviour> _postProcessBehaviours;
+        private List<IPostProcessSceneBehaviour> _postProcessBehaviours;
         private List<ISceneLoadBehaviour> _loadBehaviours;
         
         /// <summary>
@@ -193,11 +189,14 @@ namespace PRIBEVAN.Scenes
                 return;
             }
             
-            // A root with no dependencies never starts LoadDependencies, so _onLoadComplete is
-            // never raised for it.
+            // A root with no dependencies has nothing to load, so _onLoadComplete is raised at once.
             if (HasDependencies)
             {
                 StartCoroutine(LoadDependencies());
+            }
+            else
+            {
+                _onLoadComplete?.Invoke(_sceneName);
             }
         }
 
