@@ -201,6 +201,7 @@ namespace PRIBEVAN
                 canvasGroup.interactable = false;
                 canvasGroup.blocksRaycasts = false;
                 canvasGroup.alpha = 0f;
+                onComplete?.Invoke();
                 ((AbstractUIElement)Behaviour).OnDisabledCompleted();
                 yield break;
             }
