@@ -545,6 +545,7 @@ public class EventsAndPropertiesTests
         step.Run();
         Assert.Equal(GoalState.Running, step.State);
         step.PauseCoroutine();
+        step.Paused();
         UnityStandIn.RunSeconds(1f);
         Assert.Equal(GoalState.Paused, step.State);
         step.ResumeCoroutine();

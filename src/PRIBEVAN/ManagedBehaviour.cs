@@ -487,11 +487,11 @@ namespace PRIBEVAN
         private Boolean _wasCoroutinePaused;
         public virtual void PauseCoroutine()
         {
-            // Records the state from before this call. ResumeCoroutine restores that recorded
-            // state rather than always unpausing.
-            _wasCoroutinePaused = IsCoroutinePaused;
+            // Records the state from before the first pause; a second call before ResumeCoroutine
+            // records nothing, so one ResumeCoroutine restores the unpaused state.
             if (!IsCoroutinePaused)
             {
+                _wasCoroutinePaused = IsCoroutinePaused;
                 IsCoroutinePaused = true;
             }
         }
