@@ -249,8 +249,8 @@ namespace PRIBEVAN
                 case GoalAggregationMode.Replace:
                     var type = goal.GetType();
 
-                    // Replace adds the goal only when a command of the same exact type already
-                    // exists; otherwise nothing is added.
+                    // Replace cancels and removes a command of the same exact type when one
+                    // exists, then adds the goal.
                     foreach(var command in Commands)
                     {
                         if(command.GetType() == type)
@@ -260,10 +260,12 @@ namespace PRIBEVAN
                                 existingGoal.Cancel();
                             }
 
-                            AddGoalInternal(goal);
+                            Command.Remove(command);
                             break;
                         }
                     }
+
+                    AddGoalInternal(goal);
                 break;
             }
 
@@ -283,8 +285,10 @@ namespace PRIBEVAN
 
             Log.ErrorIf("Goal", offender == null, $"Goal does not exist: {goal.Name}", gameObject);
 
-            // With a missing goal only an error is logged, and Remove and Insert still run with
-            // null.
+            // With a missing goal only an error is logged, and the list stays as it is.
+            if(offender == null)
+                return;
+
             Command.Remove(offender);
             Command.Insert(0, offender);
         }
